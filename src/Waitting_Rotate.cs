@@ -1,0 +1,37 @@
+ using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Waitting_Rotate : MonoBehaviour {
+
+	float height;
+
+    void OnEnable()
+    {
+		height = Screen.height* 1080 / Screen.width;
+
+		print("height=="+height);
+		transform.parent.GetComponent<RectTransform> ().sizeDelta = new Vector2 (1080, height);
+        StartCoroutine("WaitAndRotate");
+
+    }
+	float Count=3;
+
+	int var;
+    IEnumerator WaitAndRotate()
+    {
+        while (true)
+        {
+            Count -= 0.001f;
+            var -= 5;
+            if (Count < 0)
+            {
+                Count = 10;
+                break;
+            }
+            transform.rotation = Quaternion.Euler(0, 0, var);
+            yield return new WaitForSeconds(0.01f);
+
+        }
+    }
+}

@@ -1,0 +1,155 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using SimpleJSON;
+using System;
+
+public class WhatsAppCell : MonoBehaviour
+{
+
+    [SerializeField]
+    Text Title;
+    string link = "";
+
+    /// <summary>
+    /// Opens whatever link was last passed to setInit; before that it is empty.
+    /// </summary>
+    public void JoinGroup()
+    {
+        APIManager.getInstance.VisitPage(17, "Click On Group Join");
+        Application.OpenURL(link);
+    }
+
+    public void setInit(string title, string link)
+    {
+        Title.text = title;
+        this.link = link;
+
+    }
+
+}
+public class WhatsAppScript : MonoBehaviour
+{
+    public GameObject cellSample;
+    public Transform Container;
+    public GameObject loading;
+
+    /// <summary>
+    /// Runs on every enable without clearing old cells, so reopening the panel adds the groups
+    /// again.
+    /// </summary>
+    void OnEnable()
+    {
+        APIManager.getInstance.VisitPage(16, "WhatsApp Group List");
+        getWhatsAppGroup();
+    }
+
+    public void openChat()
+    {
+        if (LudoGameManager.getInstance.ChatOpen)
+        {
+            SceneManager.LoadScene("ChatPanel");
+        }
+
+    }
+
+    /// <summary>
+    /// Builds from the group list already held by the game manager, not from a request, so the
+    /// loading indicator is hidden at once.
+    /// </summary>
+    void getWhatsAppGroup()
+    {
+        loading.SetActive(false);
+        // A null list throws on Count and is swallowed, so no popup appears in that case.
+        try
+        {
+            JSONNode data = LudoGameManager.getInstance.WhatsApp;
+            if (data.Count > 0)
+            {
+                for (int i = 0; i < data.Count; i++)
+                {
+
+
+                    JSONNode d = data[i];
+                    string name = d["name"];
+                    string link = d["link"];
+                    GameObject temp = Instantiate(cellSample);
+                    temp.transform.SetParent(Container);
+                    temp.transform.localScale = new Vector3(1f, 1f, 1f);
+                    temp.transform.localPosition = new Vector3(0f, 0f, 0f);
+                    temp.GetComponent<WhatsAppCell>().setInit(name, link);
+                }
+            }
+            else
+            {
+                PopUpController.getInstance.showPopUp("No WhatsApp group found. please try again later.");
+            }
+        }
+        catch (System.Exception)
+        {
+
+        }
+
+
+
+    }
+
+    public void BackAction()
+    {
+        SceneManager.LoadSceneAsync("LobiScene");
+    }
+
+    /// <summary>
+    /// e reports whether the request succeeded; the loading indicator is hidden on every path
+    /// except an exception thrown before that line.
+    /// </summary>
+    void ServerRequestPurchase(bool e, string response)
+    {
+        if (e)
+        {
+            try
+            {
+                loading.SetActive(false);
+                JSONNode js = JSON.Parse(response);
+                loading.SetActive(false);
+                if (js != null)
+                {
+                    try
+                    {
+                        string status = js["status"];
+                        var data = js["data"];
+                        if (status.Equals("OK"))
+                        {
+                            for (int i = 0; i < data.Count; i++)
+                            {
+                                JSONNode d = data[i];
+                                string name = d["name"];
+                                string link = d["link"];
+                                GameObject temp = Instantiate(cellSample);
+                                temp.transform.SetParent(Container);
+                                temp.transform.localScale = new Vector3(1f, 1f, 1f);
+                                temp.transform.localPosition = new Vector3(0f, 0f, 0f);
+                                temp.GetComponent<WhatsAppCell>().setInit(name, link);
+                            }
+                        }
+                        else
+                        {
+                            // Shows the server's message when the status is anything other than
+                            // OK.
+                            PopUpController.getInstance.showPopUp((string)js["message"]);
+                        }
+                    }
+                    catch (System.Exception) { }
+                }
+            }
+            catch (System.Exception) { }
+        }
+        else
+        {
+            loading.SetActive(false);
+        }
+    }
+
+
+}
