@@ -42,7 +42,7 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
 
     float turnChangeTimer;
     public static Action<bool> onRoundEnd;
-    BoardManager board;
+    BoardManagerAI board;
     public GameObject winnerScreen;
     public GameObject foulScreen;
 
@@ -189,7 +189,7 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
         }
         IsWhiteTurn = false;
         HighlightAvatar();
-        board = GameObject.Find("Board").GetComponent<BoardManager>();
+        board = GameObject.Find("Board").GetComponent<BoardManagerAI>();
     }
     public void OnEvent(EventData photonEvent)
     {

@@ -30,7 +30,7 @@ public class GameManagerAI : Singelton<GameManagerAI>
     private float turnChangeTimer;
 
     public static Action<bool> onRoundEnd;
-    private BoardManager board;
+    private BoardManagerAI board;
     public GameObject winnerScreen;
     public bool WhitePuckCheck;
     public bool BlackPuckCheck;
@@ -73,7 +73,7 @@ public class GameManagerAI : Singelton<GameManagerAI>
         // This goes through the property, so listeners are told that black moves first.
         IsWhiteTurn = false;
         HighlightAvatar();
-        board = GameObject.Find("Board").GetComponent<BoardManager>();
+        board = GameObject.Find("Board").GetComponent<BoardManagerAI>();
         winnerScreen.SetActive(false);
 
         if (DataManager.Instance.SoundPermission)
