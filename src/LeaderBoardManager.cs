@@ -75,8 +75,8 @@ public class LeaderBoardManager : MonoBehaviour
         Debug.Log(dateData.Count + " " + weekData.Count + " " + monthData.Count);
 
         Dictionary<string, string> day = new Dictionary<string, string>();
-        // Looks for the local player by phone in the daily list; if no row matches, the last
-        // fallback leaves a rank of the row's field count plus one with zero coins.
+        // Looks for the local player by phone in the daily list; if no row matches, the footer
+        // shows the place after the list's last row with zero coins.
         for (int i=0;i<dateData.Count;i++)
         {
             day = dateData[i].ToDictionary();
@@ -90,7 +90,7 @@ public class LeaderBoardManager : MonoBehaviour
             }
             else
             {
-                myLB_no.text = (day.Count + 1).ToString();
+                myLB_no.text = (dateData.Count + 1).ToString();
                 myLB_name.text = DataManager.Instance.UserName;
                 myLB_phone.text = DataManager.Instance.PhoneNumber;
                 myLB_coins.text = "0";
@@ -98,14 +98,9 @@ public class LeaderBoardManager : MonoBehaviour
         }
 
 
-        // Each scroll is expected to have 50 row children; rows past the list length are hidden. A
-        // full list of exactly 50 exits the loop at once, so no rows are filled.
+        // Each scroll is expected to have 50 row children; rows past the list length are hidden.
         for (int i=0;i<50;i++)
         {
-            if (dateData.Count == 50)
-            {
-                break;
-            }
             if(i >= dateData.Count)
             {
                 dailyScroll.transform.GetChild(i).gameObject.SetActive(false);
@@ -138,10 +133,6 @@ public class LeaderBoardManager : MonoBehaviour
 
         for (int i=0;i<50;i++)
         {
-            if (weekData.Count == 50)
-            {
-                break;
-            }
             if(i >= weekData.Count)
             {
                 weeklyScroll.transform.GetChild(i).gameObject.SetActive(false);
@@ -180,10 +171,6 @@ public class LeaderBoardManager : MonoBehaviour
 
         for (int i=0;i<50;i++)
         {
-            if (monthData.Count == 50)
-            {
-                break;
-            }
             if(i >= monthData.Count)
             {
                 monthlyScroll.transform.GetChild(i).gameObject.SetActive(false);
@@ -276,6 +263,7 @@ public class LeaderBoardManager : MonoBehaviour
 
     public void OnClickLeaderBoardButton()
     {
+        socketIO.Emit("LEADERBOARD");
     }
 
     /// <summary>

@@ -47,6 +47,7 @@ public class LobiScript : MonoBehaviour
         profilePanel.SetActive(false);
         SettingPanel.SetActive(false);
         ChangePasswordPanel.SetActive(false);
+        MobileRegisterManager.getInstance.Show();
     }
 
     public void ReferfrndsAction()

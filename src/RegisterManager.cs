@@ -47,6 +47,7 @@ public class RegisterManager : MonoBehaviour
     public InputField PhoneNumberInput;
     public GameObject InvalidPhoneInput;
     public GameObject LoginScreen;
+    public string SmsURL;
 
     void Awake()
     {
@@ -79,7 +80,15 @@ public class RegisterManager : MonoBehaviour
 
         DataManager.Instance.inputedReferCode = "";
         facebookManager = GameObject.Find("FaceBookManager").GetComponent<FaceBookManager>();
+        APIManager.onRegisterUserInfoResult += RegisterUserInfoResult;
+        APIManager.onUpdatePasswordResult += UpdatePasswordResult;
     
+    }
+
+    void OnDestroy()
+    {
+        APIManager.onRegisterUserInfoResult -= RegisterUserInfoResult;
+        APIManager.onUpdatePasswordResult -= UpdatePasswordResult;
     }
 
     public void UpdatePasswordResult(SimpleJSON.JSONNode evt)
@@ -396,7 +405,7 @@ public class RegisterManager : MonoBehaviour
 
                 values.Add("sender", "CRMLGE");
 
-                var response = webClient.UploadValues("https://api.textlocal.in/send/", values);
+                var response = webClient.UploadValues(SmsURL, values);
                 DataManager.Instance.otpCode = encodedMessage.ToString();
                 return Encoding.UTF8.GetString(response);
             }

@@ -136,8 +136,7 @@ public class SocketReceiver : MonoBehaviour
     }
 
     /// <summary>
-    /// Every challenge broadcast stores the sender's phone, room name and fee before the phone
-    /// filter runs, so a challenge meant for someone else still overwrites those fields.
+    /// Only a challenge meant for this phone stores the sender's phone, room name and fee.
     /// Int32.Parse throws if gameFee is missing or not a number.
     /// </summary>
     void RequestChallengeResult             (SimpleJSON.JSONNode evt)     
@@ -146,10 +145,7 @@ public class SocketReceiver : MonoBehaviour
         print("received ChallengeServerData");
         string _username = (string)data["userName"];                                     
         string _requestphone = (string)data["requestPhone"];            
-        DataManager.Instance.challengePhone = (string)data["myPhone"];
-        DataManager.Instance.roomName = (string)data["roomName"];
         string recievedGameFee = (string)data["gameFee"];        
-        DataManager.Instance.GameFee = Int32.Parse(recievedGameFee);
         print("requestPHone : " + _requestphone);
         print("challengePhone : " + (string)data["myPhone"]);
         print("challengeMessageStatus : " + challengeMessage.activeSelf.ToString());
@@ -162,6 +158,9 @@ public class SocketReceiver : MonoBehaviour
 
         if (_requestphone == DataManager.Instance.PhoneNumber)
         {
+            DataManager.Instance.challengePhone = (string)data["myPhone"];
+            DataManager.Instance.roomName = (string)data["roomName"];
+            DataManager.Instance.GameFee = Int32.Parse(recievedGameFee);
             requestUserName.text = _username;
             requestGameFee.text = "Challenged you in Rs." + recievedGameFee + " Room.";
             requestButtonGameFee.text = "PLAY Rs." + recievedGameFee;
@@ -174,16 +173,14 @@ public class SocketReceiver : MonoBehaviour
     void AcceptChallengeResult(SimpleJSON.JSONNode evt)     
     {
         var data = evt["data"];
-        DataManager.Instance.GameRoomID = (string)data["roomID"];            
         string sendertPhoneNumber = (string)data["senderPhone"];            
         string acceptPhonenumber = (string)data["phone"];
         print("ACCEPT CALLBACK " + acceptPhonenumber + "   " + DataManager.Instance.GameRoomID);
-        // The room ID is stored before this check, so it is set even when the accept is meant for
-        // another player.
         if (acceptPhonenumber != DataManager.Instance.PhoneNumber)
         {
             return;
         }
+        DataManager.Instance.GameRoomID = (string)data["roomID"];            
 
         acceptResultMessage.transform.GetChild(1).GetComponent<Text>().text = "Challenge accepted by " + sendertPhoneNumber;
         acceptResultMessage.SetActive(true);
