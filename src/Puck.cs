@@ -37,9 +37,6 @@ public class Puck : MonoBehaviour
         rb = GetComponent<Rigidbody2D>();
         Debug.Log("===== "+rb);
         cc = GetComponent<CircleCollider2D>();
-        // The collider starts disabled; Pucks.Reset enables it again when the puck is put back on
-        // the board.
-        cc.enabled = false;
         elapsedMovingTime = 1;
         elapsedStartTime = 0;
         elapsedTimeSlowStriker = 5;

@@ -111,6 +111,15 @@ using UnityEngine.UI;
     private void OnTriggerEnter2D(Collider2D col)
     {
         
+        if (col.gameObject.tag.StartsWith("pool_"))
+        {
+            GameManager gm = Singelton<GameManager>.Instance;
+            string color = GetComponent<Puck>().color;
+            if (color == "white") { gm.scoreWhite++; gm.WhitePuckCheck = true; }
+            if (color == "black") { gm.scoreBlack++; gm.BlackPuckCheck = true; }
+            if (color == "red") { gm.RedPuckCheck = true; (gm.IsWhiteTurn == DataManager.Instance.RoomCreater ? gm.RedPuck_Image2 : gm.RedPuck_Image1).SetActive(true); }
+            gm.hasScored = true;
+        }
         if (col.gameObject.tag == "pool_left")
         {
             collider.enabled = false;

@@ -108,6 +108,15 @@ public class PucksAI : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D col)
     {
+        if (col.gameObject.tag.StartsWith("pool_"))
+        {
+            GameManagerAI gm = Singelton<GameManagerAI>.Instance;
+            string color = GetComponent<Puck>().color;
+            if (color == "white") { gm.scoreWhite++; gm.WhitePuckCheck = true; }
+            if (color == "black") { gm.scoreBlack++; gm.BlackPuckCheck = true; }
+            if (color == "red") { gm.RedPuckCheck = true; (gm.IsWhiteTurn ? gm.RedPuck_Image2 : gm.RedPuck_Image1).SetActive(true); }
+            gm.hasScored = true;
+        }
         if (col.gameObject.tag == "pool_left")
         {
             // The collider is turned off so the falling puck hits nothing. Drag of 100 holds back

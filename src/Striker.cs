@@ -281,6 +281,18 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 		}
 		#endregion
 
+		if (eventCode == (byte)EventCodesMirror.Aim)
+		{
+			Vector2[] aim = (Vector2[])photonEvent.CustomData;
+			Received_pullCoordinates = aim[0];
+			Received_arrowPos = aim[1];
+			Received_linePos = aim[2];
+			Received_linesizeDelta = aim[3];
+			Received_powerCircle = aim[4];
+			Received_lineEuler = new Vector3(aim[5].x, aim[5].y, aim[6].x);
+			Show_ReceivedStrikerArrow();
+		}
+
 		#region BoardBarStriker
 		if (eventCode == (byte)EventCodes.BoardBarStriker)
 		{
@@ -552,6 +564,9 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 
 				arrow.GetComponent<RectTransform>().eulerAngles = new Vector3(0f, 0f, Mathf.Atan(pullCoordinates.y / pullCoordinates.magnitude / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / Mathf.PI + reverseArrowAngle);
 				line.GetComponent<RectTransform>().eulerAngles = new Vector3(0f, 0f, (Mathf.Atan(pullCoordinates.y / pullCoordinates.magnitude / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / Mathf.PI + reverseArrowAngle));
+				Vector3 lineEuler = line.GetComponent<RectTransform>().eulerAngles;
+				PhotonNetwork.RaiseEvent((byte)EventCodesMirror.Aim, new Vector2[] { pullCoordinates, arrow.GetComponent<RectTransform>().anchoredPosition, line.GetComponent<RectTransform>().anchoredPosition,
+					line.GetComponent<RectTransform>().sizeDelta, powerCircle.sizeDelta, lineEuler, new Vector2(lineEuler.z, 0f) }, raiseEventOptions, sendOptions);
 				// A pull shorter than StrikerCancelLimitation means no shot: the aim visuals are
 				// hidden, and releasing at that length cancels the shot.
 				if (pullCoordinates.magnitude >= StrikerCancelLimitation)
@@ -630,6 +645,8 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 			rb.drag = 30f;
 			rb.mass = 5f;
 		}
+		if (col.gameObject.tag.StartsWith("pool_"))
+			GameManager.Instance.StrikerCheck = true;
 
 		switch (col.gameObject.tag)
 		{

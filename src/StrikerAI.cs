@@ -668,6 +668,8 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
             rb.drag = 30;
             rb.mass = 5;
         }
+        if (col.gameObject.tag.StartsWith("pool_"))
+            Singelton<GameManagerAI>.Instance.StrikerCheck = true;
         switch (col.gameObject.tag)
         {
             case ("pool_left"):
