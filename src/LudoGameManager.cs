@@ -445,6 +445,7 @@ public class LudoGameManager : MonoBehaviour {
                 JSONNode  data = node["data"];
                 JSONNode game_constraints = data["game_constrains"];
                 this.Feature = data["feature"];
+                GameMessage = data["GAME_MESSAGE"];
                 // ForceUpdate must be set before saveGameConstraints, which reads it to decide
                 // whether a version mismatch blocks the game.
                 ForceUpdate = int.Parse((string)data["FORCE_UPDATE"]??"");
@@ -470,7 +471,6 @@ public class LudoGameManager : MonoBehaviour {
                         ShowVideoAd = int.Parse((string)data["GAME_PROPERTY"]["video_ad"]??"") == 1;
                         JSONNode acc = user[0]["ACCOUNT"];
                         updateAccount(acc[0]);
-                        GameMessage = data["GAME_MESSAGE"];
                         JSONNode MyTokenAcc = data["TWO_TOKEN_ACCOUNT"];
                         BonusType = data["bonus_type"];
                         BonusRules = data["bonus_rule"];
