@@ -67,7 +67,7 @@ public class Player
             });
         }
         SceneManager.LoadScene(scene ?? "LoginScene");
-        p.Frame();
+        p.Step(2);              // the scene is built at the end of the first frame, its Start runs in the second
         return p;
     }
 
