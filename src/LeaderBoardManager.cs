@@ -116,7 +116,7 @@ public class LeaderBoardManager : MonoBehaviour
 
                 string dayPhone = dateListInfo["winnerPhone"];
                 // Masks the phone by inserting four stars after the third character and removing
-                // the four digits that follow; for example "9876543210" becomes "987****3210".
+                // the four digits that follow; for example "9876543210" becomes "987****210".
                 // Strings shorter than seven characters throw here.
                 dayPhone = dayPhone.Insert(3, "****");
                 dayPhone = dayPhone.Remove(7, 4);
