@@ -133,6 +133,8 @@ namespace Photon.Pun
         public static bool JoinRoom(string roomName, string[] expectedUsers = null)
         {
             if (!OnMaster("JoinRoom")) return false;
+            // As PUN: a call without a room name is refused on the spot and leaves the client on the master.
+            if (string.IsNullOrEmpty(roomName)) { Debug.LogError("JoinRoom failed. A roomname is required."); return false; }
             var body = Actor();
             body["name"] = roomName;
             return Matchmake("join", body, null, 0, false, c => c.OnJoinRoomFailed(32758, "Game does not exist"));
