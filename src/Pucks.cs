@@ -21,7 +21,7 @@ using UnityEngine.UI;
     private const float DIAMETER = 55.5f;
     /// <summary>
     /// Shared by every Pucks instance, so each one can check every registered start spot; entries
-    /// are added in Start and never removed.
+    /// are added in Start and removed when the puck is destroyed.
     /// </summary>
     private static Dictionary<Pucks, StartPosition> startPositions = new Dictionary<Pucks, StartPosition>();
     public float poolSpeed;
@@ -59,6 +59,11 @@ using UnityEngine.UI;
         Rg.drag = onFieldDrag;
 
 
+    }
+
+    void OnDestroy()
+    {
+        startPositions.Remove(this);
     }
     /// <summary>
     /// Picks the free start spot with the lowest priority below 10; later spots only win with a

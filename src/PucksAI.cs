@@ -51,6 +51,11 @@ public class PucksAI : MonoBehaviour
         Rg.drag = onFieldDrag;
     }
 
+    void OnDestroy()
+    {
+        startPositions.Remove(this);
+    }
+
     [SerializeField]
     private float onFieldMass = 30f, onFieldDrag = 1.45f;
 
