@@ -86,6 +86,14 @@ public abstract class GameTest : IDisposable
     {
         peer?.Dispose();
         Engine.Reset();
+        // Photon's client is static and outlives Engine.Reset: leave it disconnected for the next test,
+        // with no scene loaded (PhotonReconnecter would connect again at once).
+        Photon.Pun.PhotonNetwork.Disconnect();
+        for (int i = 0; i < 500 && Photon.Pun.PhotonNetwork.NetworkClientState is not (Photon.Realtime.ClientState.Disconnected or Photon.Realtime.ClientState.PeerCreated); i++)
+        {
+            Engine.Step(0.02f);
+            Thread.Sleep(5);
+        }
         Server?.Stop();
         try { Directory.Delete(Dir, true); } catch (IOException) { }
     }
