@@ -21,7 +21,7 @@ using UnityEngine.UI;
     private const float DIAMETER = 55.5f;
     /// <summary>
     /// Shared by every Pucks instance, so each one can check every registered start spot; entries
-    /// are added in Start and removed when the puck is destroyed.
+    /// are added in Start and cleared when the board's pucks are destroyed.
     /// </summary>
     private static Dictionary<Pucks, StartPosition> startPositions = new Dictionary<Pucks, StartPosition>();
     public float poolSpeed;
@@ -63,7 +63,8 @@ using UnityEngine.UI;
 
     void OnDestroy()
     {
-        startPositions.Remove(this);
+        // The spots go with the board, so the next board lists its own in order.
+        startPositions.Clear();
     }
     /// <summary>
     /// Picks the free start spot with the lowest priority below 10; later spots only win with a

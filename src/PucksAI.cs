@@ -53,7 +53,8 @@ public class PucksAI : MonoBehaviour
 
     void OnDestroy()
     {
-        startPositions.Remove(this);
+        // The spots go with the board, so the next board lists its own in order.
+        startPositions.Clear();
     }
 
     [SerializeField]
