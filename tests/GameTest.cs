@@ -77,6 +77,24 @@ public abstract class GameTest : IDisposable
     {
         Do("type Canvas/LoginPanel/Phone " + phone, "type Canvas/LoginPanel/Password " + password, "tap Canvas/LoginPanel/LoginBtn");
         UntilScene("StartScene");
+        Settle();
+    }
+
+    /// <summary>Runs frames until the server has had no request for a moment (at most 5 s), so the
+    /// answers of what the game asked for are in.</summary>
+    protected void Settle()
+    {
+        int seen = -1;
+        var quietSince = DateTime.UtcNow;
+        for (var end = DateTime.UtcNow.AddSeconds(5); DateTime.UtcNow < end;)
+        {
+            int now;
+            lock (ServerLog) now = ServerLog.Length;
+            if (now != seen) { seen = now; quietSince = DateTime.UtcNow; }
+            else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(300)) return;
+            Game.Step(1);
+            Thread.Sleep(10);
+        }
     }
 
     /// <summary>A second player: the example as its own process, fed actions on standard input.</summary>

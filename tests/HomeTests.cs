@@ -43,7 +43,7 @@ public class HomeTests : GameTest
         Open(null, d => d["settings"]["game_constrains"][0]["app_version"] = "1.1");
         LogIn(Ravi, "ravi123");
         var me = P(Ravi);
-        Until(() => Rows("Canvas/Transactions/Purchase/Content").Length == 1 && Rows("Canvas/Messages/Received/Content").Length == 3, "the home lists");
+        Until(() => Rows("Canvas/Transactions/Purchase/Content").Length == 1 && Rows("Canvas/Messages/Received/Content").Length == 3 && Text("Canvas/Start/Coins") != "", "the home lists and coins");
         Assert.Equal(me.Coins.ToString(), Text("Canvas/Start/Coins"));
         Assert.Equal(me.bonus.ToString(), Text("Canvas/Start/BonusCoins"));
         Assert.Equal(me.puck, DataManager.Instance.EarnedPuck);
