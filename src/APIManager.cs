@@ -22,7 +22,7 @@ public class APIManager : MonoBehaviour
 
     public static event Action<JSONNode> onCreateRoomCheckResult, onFriendRoomCheckResult, onRematchRoomCheckResult;
     public static event Action<JSONNode> onRequestChallengeResult, onAcceptChallengeResult, onAcceptCheckResult, onRejectChallengeResult;
-    public static event Action<JSONNode> onRegisterUserInfoResult, onUpdatePasswordResult;
+    public static event Action<JSONNode> onRegisterUserInfoResult;
 
     public static APIManager getInstance
     {
@@ -145,5 +145,4 @@ public class APIManager : MonoBehaviour
     public static void acceptCheckResult(JSONNode node) { if (onAcceptCheckResult != null) onAcceptCheckResult(node); }
     public static void rejectChallengeResult(JSONNode node) { if (onRejectChallengeResult != null) onRejectChallengeResult(node); }
     public static void registerUserInfoResult(JSONNode node) { if (onRegisterUserInfoResult != null) onRegisterUserInfoResult(node); }
-    public static void updatePasswordResult(JSONNode node) { if (onUpdatePasswordResult != null) onUpdatePasswordResult(node); }
 }

@@ -135,10 +135,14 @@ public class LoginScript : MonoBehaviour
             if (((string)node["status"]).Equals("OK"))
             {
                 SimpleJSON.JSONNode data = node["data"][0];
-                // The first login skips the account-status check and goes straight to code
-                // verification.
-                moveToLobby(data);
-
+                if (int.Parse(data["status"]) == 1)
+                {
+                    moveToLobby(data);
+                }
+                else
+                {
+                    PopUpController.getInstance.showPopUp("Your account is de-activated. Please contact with admin.");
+                }
             }
             else
             {

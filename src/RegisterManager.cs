@@ -81,14 +81,12 @@ public class RegisterManager : MonoBehaviour
         DataManager.Instance.inputedReferCode = "";
         facebookManager = GameObject.Find("FaceBookManager").GetComponent<FaceBookManager>();
         APIManager.onRegisterUserInfoResult += RegisterUserInfoResult;
-        APIManager.onUpdatePasswordResult += UpdatePasswordResult;
     
     }
 
     void OnDestroy()
     {
         APIManager.onRegisterUserInfoResult -= RegisterUserInfoResult;
-        APIManager.onUpdatePasswordResult -= UpdatePasswordResult;
     }
 
     public void UpdatePasswordResult(SimpleJSON.JSONNode evt)
@@ -259,7 +257,7 @@ public class RegisterManager : MonoBehaviour
     {
         if (evt["data"]["states"] == "1")                 //  check id exist
         {
-
+            invalidPhone.SetActive(true);
         }
         else
         {
@@ -312,7 +310,7 @@ public class RegisterManager : MonoBehaviour
 
     private void serverUpdatePasswordResult(SimpleJSON.JSONNode node)
     {
-        APIManager.updatePasswordResult(node);
+        UpdatePasswordResult(node);
     }
 
     public void onClick_newPasswordSave()
@@ -368,11 +366,31 @@ public class RegisterManager : MonoBehaviour
     {
         if (PhoneNumberInput.text != "")
         {
-            onClick_Verify();
+            DataManager.Instance.PhoneNumber = PhoneNumberInput.text;
+            print("Status == " + sendSMS());
+            PhoneInput.SetActive(false);
+            OTPScreen.SetActive(true);
         }
         else
         {
             InvalidPhoneInput.SetActive(true);
+        }
+    }
+
+    public void onClick_OtpVerify()
+    {
+        InputField otpCode = OTPScreen.transform.Find("OtpCode").GetComponent<InputField>();
+        if (otpCode.text != DataManager.Instance.otpCode)
+        {
+            Invalid_Otp.SetActive(true);
+            otpCode.text = "";
+            return;
+        }
+        Success_Otp.SetActive(true);
+        OTPScreen.SetActive(false);
+        if (DataManager.Instance.ForgetPasswordCheck)
+        {
+            newPasswordScreen.SetActive(true);
         }
     }
 

@@ -83,11 +83,14 @@ public class AccountTests : GameTest
         Do("tap Canvas/LoginPanel/CreateAccBtn", "tap Canvas/RegisterPanel/CheckBtn1");
         const string form = "Canvas/RegisterPanel/";
         Do("type " + form + "Email asha@", "type " + form + "Password asha1", "type " + form + "ConfirmPassword asha1",
-            "type " + form + "NickName Asha", "type " + form + "PhoneNumber 9000000001", "type " + form + "ReferCode 761075",
+            "type " + form + "NickName Asha", "type " + form + "PhoneNumber 9123456780", "type " + form + "ReferCode 761075",
             "tap " + form + "RegisterBtn");
         Assert.True(Active(form + "InvalidEmail") && Active(form + "InvalidPassword"));
         Do("type " + form + "Email asha@example.com", "type " + form + "Password asha12", "type " + form + "ConfirmPassword asha12",
             "tap " + form + "RegisterBtn");
+        Until(() => Active(form + "InvalidPhone"), "the taken-phone warning");
+        Assert.Equal("This phone number is already registered.", Text(form + "InvalidPhone/Text"));
+        Do("type " + form + "PhoneNumber 9000000001", "tap " + form + "RegisterBtn");
         UntilScene("StartScene");
         var p = Server.Backend.Players.Single(x => x.phone == "9000000001");
         Assert.Equal(("asha@example.com", "asha12", "Asha"), (p.email, p.password, p.nickname));
@@ -97,17 +100,17 @@ public class AccountTests : GameTest
     }
 
     [Fact]
-    public void ForgottenPasswordIsResetFromTheNewPasswordScreen()
+    public void ForgottenPasswordGoesFromThePhoneThroughTheCodeToANewPassword()
     {
         Open();
         Do("tap Canvas/LoginPanel/ForgetBtn", "tap Canvas/PhoneInput/Submit");
         Assert.True(Active("Canvas/PhoneInput/InvalidPhone") && !Active("Canvas/LoginPanel"));
-        Do("tap Canvas/PhoneInput/Close", "tap Canvas/LoginPanel/ForgetBtn");
-        // No script of src/ leads from the phone to the new-password screen (the older code check is
-        // missing): open it as that step would, for the phone.
-        DataManager.Instance.PhoneNumber = "9123456780";
-        Show("Canvas/PhoneInput", false);
-        Show("Canvas/NewPasswordScreen");
+        Do("tap Canvas/PhoneInput/Close", "tap Canvas/LoginPanel/ForgetBtn", "type Canvas/PhoneInput/PhoneNumber 9123456780", "tap Canvas/PhoneInput/Submit");
+        Assert.True(Active("Canvas/OTPScreen") && !Active("Canvas/PhoneInput"));
+        Do("type Canvas/OTPScreen/OtpCode 000000", "tap Canvas/OTPScreen/Verify");
+        Assert.True(Active("Canvas/OTPScreen/InvalidOtp") && !Active("Canvas/NewPasswordScreen"));
+        Do("type Canvas/OTPScreen/OtpCode " + Code("9123456780"), "tap Canvas/OTPScreen/Verify");
+        Assert.True(Active("Canvas/NewPasswordScreen") && !Active("Canvas/OTPScreen"));
         const string s = "Canvas/NewPasswordScreen/";
         Do("type " + s + "NewPassword pri45", "type " + s + "NewPasswordConfirm pri45", "tap " + s + "Save");
         Assert.True(Active(s + "InvalidPassword"));
@@ -115,23 +118,25 @@ public class AccountTests : GameTest
         Assert.True(Active(s + "InvalidConfirm"));
         Do("type " + s + "NewPasswordConfirm priya456", "tap " + s + "Save");
         Assert.True(Active(s + "Success"));
-        Until(() => Server.Backend.Players[1].password == "priya456", "the stored password");
+        UntilScene("StartScene");
+        Assert.Equal(("priya456", "2"), (Server.Backend.Players[1].password, DataManager.Instance.UserID));
     }
 
     [Fact]
     public void OlderResendTextsACodeAndCountsDown()
     {
         Open();
-        DataManager.Instance.PhoneNumber = "9123456780";
-        Show("Canvas/OTPScreen");   // opened by no script of src/
+        Do("tap Canvas/LoginPanel/ForgetBtn", "type Canvas/PhoneInput/PhoneNumber 9123456780", "tap Canvas/PhoneInput/Submit");
+        string first = Code("9123456780");
         Do("tap Canvas/OTPScreen/Resend");
+        Assert.NotEqual(first, Code("9123456780"));
         Assert.Equal(DataManager.Instance.otpCode, Code("9123456780"));
         Assert.Equal("29", Text("Canvas/OTPScreen/Count"));
         Assert.Contains("not interactable", Do("tap Canvas/OTPScreen/Resend"));
         Until(() => !Active("Canvas/OTPScreen/Count"), "the end of the countdown", 31);
         Assert.True(Find("Canvas/OTPScreen/Resend").GetComponent<Button>().enabled);
         Do("tap Canvas/OTPScreen/Close");
-        Assert.True(Active("Canvas/RegisterPanel") && !Active("Canvas/OTPScreen"));
+        Assert.True(Active("Canvas/LoginPanel") && !Active("Canvas/OTPScreen"));
     }
 
     [Fact]
@@ -189,6 +194,20 @@ public class AccountTests : GameTest
         Do("tap Canvas/ChangePassword/Close", "tap Canvas/Lobi/ProfileBtn", "tap Canvas/Profile/Logout");
         UntilScene("LoginScene");
         Assert.Equal((-1, ""), (LudoGameManager.getInstance.CurrentUser.ID, PlayerPrefs.GetString("TOKEN")));
+    }
+
+    [Fact]
+    public void ChangePasswordChecksTheFieldsThenSavesTheNewPassword()
+    {
+        Lobby();
+        const string panel = "Canvas/ChangePassword/";
+        Do("tap Canvas/Lobi/ProfileBtn", "tap Canvas/Profile/ChangePassword", "type " + panel + "New ravi4", "type " + panel + "Confirm ravi4", "tap " + panel + "Save");
+        Assert.Equal("The password needs 6 characters or more.", Popup);
+        Do("tap PopUpController/PopUp/OK", "type " + panel + "New ravi456", "tap " + panel + "Save");
+        Assert.Equal("The passwords do not match.", Popup);
+        Do("tap PopUpController/PopUp/OK", "type " + panel + "Confirm ravi456", "tap " + panel + "Save");
+        Until(() => Popup != null, "the server's answer");
+        Assert.Equal(("Your password is changed.", "ravi456"), (Popup, Server.Backend.Players[0].password));
     }
 
     [Fact]
@@ -313,8 +332,13 @@ public class AccountTests : GameTest
             Until(() => Popup != null, message);
             Assert.Equal(message, Popup);
         }
-        Assert.Null(Code(Ravi));
+        Server.Backend.Players[0].blockinfo = 0;
         Do("tap PopUpController/PopUp/OK", "type Canvas/LoginScreen/Password ravi123", "tap Canvas/LoginScreen/Login");
+        Until(() => Popup != null, "the de-activated account");
+        Assert.Equal("Your account is de-activated. Please contact with admin.", Popup);
+        Assert.Null(Code(Ravi));
+        Server.Backend.Players[0].blockinfo = 1;
+        Do("tap PopUpController/PopUp/OK", "tap Canvas/LoginScreen/Login");
         UntilCode(Ravi);
         Do("type Canvas/OTPController/UserOPTPanel/UserPanel 000000", "tap Canvas/OTPController/UserOPTPanel/Verify");
         Until(() => Popup != null, "the refusal");

@@ -197,7 +197,7 @@ namespace CarromServer
             var p = ByPhone(F("phone"));
             if (p == null) return NotOk("No player with phone " + F("phone"));
             p.password = F("password");
-            return Ok(O(("id", p.id), ("phone", p.phone), ("email", p.email), ("nickname", p.nickname)));
+            return Ok(O(("id", p.id), ("phone", p.phone), ("email", p.email), ("nickname", p.nickname)), "Your password is changed.");
         }
 
         JsonObject UpdateReferCode()
