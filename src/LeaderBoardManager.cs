@@ -107,6 +107,7 @@ public class LeaderBoardManager : MonoBehaviour
             }
             else
             {
+                dailyScroll.transform.GetChild(i).gameObject.SetActive(true);
                 Dictionary<string, string> dateListInfo = new Dictionary<string, string>();
                 dateListInfo = dateData[i].ToDictionary();
                 if (dateListInfo["avatar"].Contains("http://"))
@@ -139,6 +140,7 @@ public class LeaderBoardManager : MonoBehaviour
             }
             else
             {
+                weeklyScroll.transform.GetChild(i).gameObject.SetActive(true);
                 Dictionary<string, string> weekListInfo = new Dictionary<string, string>();
                 weekListInfo = weekData[i].ToDictionary();
 
@@ -177,6 +179,7 @@ public class LeaderBoardManager : MonoBehaviour
             }
             else
             {
+                monthlyScroll.transform.GetChild(i).gameObject.SetActive(true);
                 Dictionary<string, string> monthListInfo = new Dictionary<string, string>();
                 monthListInfo = monthData[i].ToDictionary();
 
@@ -267,8 +270,7 @@ public class LeaderBoardManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Daily and weekly prize shares are 10, 5 and 2 percent; monthly shares are 20, 10 and 5. The
-    /// footer keeps its previous values when the player is not found in a non-empty list.
+    /// Daily and weekly prize shares are 10, 5 and 2 percent; monthly shares are 20, 10 and 5.
     /// </summary>
     public void OnClick_Daily()
     {
@@ -278,6 +280,10 @@ public class LeaderBoardManager : MonoBehaviour
         Dictionary<string, string> day = new Dictionary<string, string>();
         // dateData is only set by the socket event, so calling this before any result arrives
         // throws on null.
+        myLB_no.text = (dateData.Count + 1).ToString();
+        myLB_name.text = DataManager.Instance.UserName;
+        myLB_phone.text = DataManager.Instance.PhoneNumber;
+        myLB_coins.text = "0";
         for (int i = 0; i < dateData.Count; i++)
         {
             day = dateData[i].ToDictionary();
@@ -307,6 +313,10 @@ public class LeaderBoardManager : MonoBehaviour
         second_price.text = "5% of Earned Coins";
         third_price.text = "2% of Earned Coins";
         Dictionary<string, string> week = new Dictionary<string, string>();
+        myLB_no.text = (weekData.Count + 1).ToString();
+        myLB_name.text = DataManager.Instance.UserName;
+        myLB_phone.text = DataManager.Instance.PhoneNumber;
+        myLB_coins.text = "0";
         for (int i = 0; i < weekData.Count; i++)
         {
             week = weekData[i].ToDictionary();
@@ -336,6 +346,10 @@ public class LeaderBoardManager : MonoBehaviour
         second_price.text = "10% of Earned Coins";
         third_price.text = "5% of Earned Coins";
         Dictionary<string, string> month = new Dictionary<string, string>();
+        myLB_no.text = (monthData.Count + 1).ToString();
+        myLB_name.text = DataManager.Instance.UserName;
+        myLB_phone.text = DataManager.Instance.PhoneNumber;
+        myLB_coins.text = "0";
         for (int i = 0; i < monthData.Count; i++)
         {
             month = monthData[i].ToDictionary();

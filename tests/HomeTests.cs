@@ -145,6 +145,10 @@ public class HomeTests : GameTest
     static string[] Board(string list) => Rows("Canvas/Leaderboard/" + list).Where(r => r.gameObject.activeSelf)
         .Select(r => string.Join(" ", RowText(r, "No/text"), RowText(r, "UserName"), RowText(r, "Coins/coins"))).ToArray();
 
+    static string Me() => string.Join(" ", new[] { "No", "Name", "Phone", "Coins" }.Select(t => Text("Canvas/Leaderboard/Me/" + t)));
+
+    static string[] Shown() => new[] { "Daily", "Weekly", "Monthly" }.Where(l => Active("Canvas/Leaderboard/" + l)).ToArray();
+
     [Fact]
     public void LeaderboardListsTheDaysWeeksAndMonthsWinnersAndThePlayersOwnRow()
     {
@@ -161,10 +165,19 @@ public class HomeTests : GameTest
         Assert.Equal(twoRows, Board("Daily"));
         Assert.Equal(twoRows, Board("Weekly"));
         Assert.Equal(now.Day > 7 ? new[] { "1 Guest 9000", "2 Priya 90", "3 Ravi 36" } : twoRows, Board("Monthly"));
-        Assert.Equal("2 Ravi 9876543210 36", string.Join(" ", new[] { "No", "Name", "Phone", "Coins" }.Select(t => Text("Canvas/Leaderboard/Me/" + t))));
+        Assert.Equal("2 Ravi 9876543210 36", Me());
         Assert.Equal(new[] { "Priya", "Ravi" }, new[] { 0, 1, 2 }.Where(i => Active($"Canvas/Leaderboard/WeeklyTop/Top{i}")).Select(i => Text($"Canvas/Leaderboard/WeeklyTop/Top{i}/Name")));
+        Assert.Equal(new[] { "Daily" }, Shown());
         Do("tap Canvas/Leaderboard/MonthlyTab");
         Assert.Equal(("20% of Earned Coins", now.Day > 7 ? "3" : "2"), (Text("Canvas/Leaderboard/Prices/First"), Text("Canvas/Leaderboard/Me/No")));
+        Assert.Equal(new[] { "Monthly" }, Shown());
+
+        // Opened again after a new win, the longer list shows the row the shorter one hid.
+        Do("tap Canvas/Leaderboard/Close");
+        Won(Guest, "Guest", "1st", now);
+        Do("tap Canvas/Start/LeaderboardBtn");
+        Until(() => RowText(Rows("Canvas/Leaderboard/Daily")[2], "UserName") == "Guest", "the new list");
+        Assert.Equal(twoRows.Append("3 Guest 9"), Board("Daily"));
     }
 
     [Fact]
@@ -274,13 +287,18 @@ public class HomeTests : GameTest
     {
         Open();
         for (int i = 0; i < 50; i++) Won("98765" + i.ToString("D5"), "P" + i, i < 25 ? "2nd" : "1st", DateTime.Now);
+        Won(Ravi, "Ravi", "9th", new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day > 7 ? 1 : 28));   // this month, not this week
         LogIn(Ravi, "ravi123");
         Do("tap Canvas/Start/LeaderboardBtn");
         Until(() => Text("Canvas/Leaderboard/Me/No") != "", "the leaderboard");
         var rows = Rows("Canvas/Leaderboard/Daily");
         Assert.All(rows, r => Assert.True(r.gameObject.activeSelf));
         Assert.Equal(("50", "P49", "9"), (RowText(rows[49], "No/text"), RowText(rows[49], "UserName"), RowText(rows[49], "Coins/coins")));
-        Assert.Equal("51 Ravi 9876543210 0", string.Join(" ", new[] { "No", "Name", "Phone", "Coins" }.Select(t => Text("Canvas/Leaderboard/Me/" + t))));
+        Assert.Equal("51 Ravi 9876543210 0", Me());
+        Do("tap Canvas/Leaderboard/MonthlyTab");
+        Assert.Equal("1 Ravi 9876543210 9000", Me());
+        Do("tap Canvas/Leaderboard/WeeklyTab");
+        Assert.Equal("51 Ravi 9876543210 0", Me());
         // Four stars stand for the 4th to 7th digits, as "9876543210" shows "987****210".
         Assert.Equal(("987****049", "987****000"), (RowText(rows[49], "UserName/phone"), Text("Canvas/Leaderboard/WeeklyTop/Top0/Phone")));
     }
