@@ -240,8 +240,8 @@ public class AccountTests : GameTest
         Do("tap Canvas/Lobi/WhatsAppGroups");
         UntilScene("whatsapp");
         const string cell = "Canvas/WhatsApp/Groups/WhatsAppCell(Clone)/";
-        Assert.Equal("Carrom League Players", Text(cell + "Title"));
-        Assert.Contains("OpenURL: https://chat.whatsapp.com/carrom-league-players", Do("tap " + cell + "Join"));
+        Assert.Equal("Carrom Players", Text(cell + "Title"));
+        Assert.Contains("OpenURL: https://chat.whatsapp.com/carrom-players", Do("tap " + cell + "Join"));
         Do("tap Canvas/WhatsApp/Back");
         UntilScene("LobiScene");
     }
@@ -251,7 +251,7 @@ public class AccountTests : GameTest
     {
         Open(null, d => d["settings"]["game_constrains"][0]["game_running"] = "0");
         NewLogIn(Ravi, "ravi123", "MaintainaceScene");
-        Assert.Equal("Carrom League is under maintenance. Please come back in an hour.", Text("Canvas/Maintenance/Detail"));
+        Assert.Equal("The game is under maintenance. Please come back in an hour.", Text("Canvas/Maintenance/Detail"));
         Assert.Equal(-1, LudoGameManager.getInstance.CurrentUser.ID);
     }
 
@@ -260,8 +260,8 @@ public class AccountTests : GameTest
     {
         Open(null, d => d["settings"]["game_constrains"][0]["app_version"] = "1.1");
         NewLogIn(Ravi, "ravi123", "NewGameVersion");
-        Assert.StartsWith("A new version of Carrom League is out.", Text("Canvas/NewVersion/Message"));
-        Assert.Contains("OpenURL: https://example.com/carrom-league.apk", Do("tap Canvas/NewVersion/Update"));
+        Assert.StartsWith("A new version of the game is out.", Text("Canvas/NewVersion/Message"));
+        Assert.Contains("OpenURL: https://example.com/carrom.apk", Do("tap Canvas/NewVersion/Update"));
     }
 
     [Fact]

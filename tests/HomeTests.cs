@@ -48,7 +48,7 @@ public class HomeTests : GameTest
         Assert.Equal(me.bonus.ToString(), Text("Canvas/Start/BonusCoins"));
         Assert.Equal(me.puck, DataManager.Instance.EarnedPuck);
         Assert.Equal(new[] { "My deposit has not arrived." }, Rows("Canvas/Messages/Sent/Content").Select(r => RowText(r, "InputField")));
-        Assert.Equal(new[] { "Weekend tournament: double prizes on the 5th table!", "It is credited now, sorry for the delay.", "Welcome to Carrom League." },
+        Assert.Equal(new[] { "Weekend tournament: double prizes on the 5th table!", "It is credited now, sorry for the delay.", "Welcome to the game." },
             Rows("Canvas/Messages/Received/Content").Select(r => RowText(r, "InputField")));
         Assert.True(Active("Canvas/Start/MessagesBtn/NewMessage"));
         Assert.Equal(new[] { "WD1001 2024-05-03 18:20:00 100 Success", "WD1002 2024-05-05 12:00:00 45 Pending" },
@@ -247,7 +247,7 @@ public class HomeTests : GameTest
         Open();
         LogInNew(Ravi, "ravi123");
         var shown = Do("tap Canvas/Lobi/Refer", "wait 0.1");
-        Assert.Contains("Download Now: https://example.com/carrom-league.apk. Use Refer Code:- '" + P(Ravi).myReferCode + "'.\")", shown);
+        Assert.Contains("Download Now: https://example.com/carrom.apk. Use Refer Code:- '" + P(Ravi).myReferCode + "'.\")", shown);
         Assert.Contains("startActivity(", shown);
     }
 

@@ -315,7 +315,7 @@ namespace CarromServer
             var code = Random.Shared.Next(100000, 1000000).ToString();
             var id = (otps.Count + 1).ToString();
             otps.Add((id, F("mobile"), code, DateTime.UtcNow));
-            Log($"SMS to {F("mobile")}: Your Carrom League OTPCode is {code}");
+            Log($"SMS to {F("mobile")}: Your one-time code is {code}");
             return Ok(new JsonArray(JsonValue.Create(id)), "OTP sent");
         }
 
