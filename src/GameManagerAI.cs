@@ -578,7 +578,7 @@ public class GameManagerAI : Singelton<GameManagerAI>
 
     public void GoStartScene()
     {
-        SceneManager.LoadScene("StartScene");
+        SceneManager.LoadScene("LobiScene");
     }
     void ShowCoveredMessages_1()
     {

@@ -166,6 +166,7 @@ public class SocketReceiver : MonoBehaviour
             requestButtonGameFee.text = "PLAY Rs." + recievedGameFee;
             challengeMessage.SetActive(true);
             // The invitation closes itself after 10 seconds if the player does not answer.
+            CancelInvoke("DisappearChallengeMessage");
             Invoke("DisappearChallengeMessage", 10f);
         }
     }

@@ -105,7 +105,7 @@ public abstract class GameTest : IDisposable
         peer?.Dispose();
         Engine.Reset();
         // Photon's client is static and outlives Engine.Reset: leave it disconnected for the next test,
-        // with no scene loaded (PhotonReconnecter would connect again at once).
+        // with no scene loaded (a match's PhotonReconnecter would connect again at once).
         Photon.Pun.PhotonNetwork.Disconnect();
         for (int i = 0; i < 500 && Photon.Pun.PhotonNetwork.NetworkClientState is not (Photon.Realtime.ClientState.Disconnected or Photon.Realtime.ClientState.PeerCreated); i++)
         {

@@ -95,12 +95,15 @@ public class HomeTests : GameTest
         }
         Challenge();
         priya.WaitFor("Challenged you in Rs.20 Room.", Game);
-        priya.Send("tap Canvas/Challenges/ChallengeMessage/Reject");
+        priya.Send("tap Canvas/Challenges/ChallengeMessage/Reject", "wait 4", "show Canvas/Challenges/ChallengeMessage");
         Until(() => Active("Canvas/Challenges/RejectResult"), "the reject notice");
         Assert.Equal("Challenge rejected by " + Priya, Text("Canvas/Challenges/RejectResult/Text"));
+        priya.WaitFor("ChallengeMessage (inactive)", Game);
 
         Challenge();
         Shown(priya, "Challenged you in Rs.20 Room.", 2);
+        priya.Send("wait 7", "show Canvas/Challenges/ChallengeMessage");   // past the first invitation's 10 s
+        priya.WaitFor("ChallengeMessage (active)", Game);
         priya.Send("tap Canvas/Challenges/ChallengeMessage/Accept");
         Until(() => Active("Canvas/Challenges/AcceptResult"), "the accept notice");
         Assert.Equal("Challenge accepted by " + Priya, Text("Canvas/Challenges/AcceptResult/Text"));

@@ -117,6 +117,8 @@ public class MatchTests : GameTest
         Until(() => gm.strikerAI.isReleased, "the computer's shot");
         Until(() => Active("Canvas/BlackSelect"), "the turn back", 60);
         Assert.Equal(-377, striker.anchoredPosition.y);
+        Do("tap Canvas/SettingsBtn", "tap Canvas/Settings/Quit");   // practice is opened from LobiScene
+        UntilScene("LobiScene");
     }
 
     [Fact]
@@ -202,16 +204,20 @@ public class MatchTests : GameTest
 
         // The rest of Ravi's match: the red and eight black pucks fall in one shot (the turn stays,
         // the red to cover), then the ninth covers it and wins.
-        var board = Find("Canvas/Board").transform;
-        Pocket(board, "puck_red", "puck_b0", "puck_b1", "puck_b2", "puck_b3", "puck_b4", "puck_b5", "puck_b6", "puck_b7");
-        Do("wait 1");
-        Shoot("Canvas/Board/Striker", 0, -40);
-        Live(() => !GameManager.Instance.striker.isReleased, "the red pocketed", two);
-        Assert.Equal(("8", false), (Text("Canvas/ScoreBlack"), GameManager.Instance.IsWhiteTurn));
-        Pocket(board, "puck_b8");
-        Do("wait 1");
-        Shoot("Canvas/Board/Striker", 0, -40);
-        Live(() => Active("Canvas/WinnerScreen"), "the win", two);
+        void Win()
+        {
+            var board = Find("Canvas/Board").transform;
+            Pocket(board, "puck_red", "puck_b0", "puck_b1", "puck_b2", "puck_b3", "puck_b4", "puck_b5", "puck_b6", "puck_b7");
+            Do("wait 1");
+            Shoot("Canvas/Board/Striker", 0, -40);
+            Live(() => !GameManager.Instance.striker.isReleased, "the red pocketed", two);
+            Assert.Equal(("8", false), (Text("Canvas/ScoreBlack"), GameManager.Instance.IsWhiteTurn));
+            Pocket(board, "puck_b8");
+            Do("wait 1");
+            Shoot("Canvas/Board/Striker", 0, -40);
+            Live(() => Active("Canvas/WinnerScreen"), "the win", two);
+        }
+        Win();
         Assert.Equal("YOU WIN!", Text("Canvas/WinnerScreen/GameWinScreen/WinnerText"));
         Sees(two, "OPPONENT WINS!");
         Live(() => P(Ravi).winnings == winnings + 9, "the win paid", two);
@@ -225,5 +231,15 @@ public class MatchTests : GameTest
         Sees(two, "[popup] I want to play again !");   // her lobby shows his wish
         two.Send("tap Canvas/Lobby/Rematch");
         Live(() => Scene == "MultiplayerGameScene" && two.Output.Split("[scene] MultiplayerGameScene").Length == 3, "the rematch", two);
+
+        // He wins again; she leaves the lobby ("Can't play right now" on his), and his new 1st table gets a room.
+        Do("wait 1");
+        Win();
+        Live(() => Scene == "LobbyScene" && two.Output.Split("[scene] LobbyScene").Length == 4, "both in the lobby", two);
+        two.Send("tap Canvas/Lobby/Back");
+        Live(() => Game.Log.Contains("Can't play right now"), "her leaving", two);
+        Do("tap Canvas/Lobby/Back", "tap Canvas/Price/Room0", "tap Canvas/Price/Play");
+        Live(() => PhotonNetwork.CurrentRoom != null, "a room at the new table", two);
+        Assert.DoesNotMatch("NullReferenceException|A roomname is required", Game.Log);
     }
 }

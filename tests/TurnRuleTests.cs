@@ -108,7 +108,7 @@ public class TurnRuleTests : GameTest
         NewTurn();
         Assert.True(Active("Canvas/WinnerScreen"));
         Assert.Equal(online ? "YOU WIN!" : "You Win!", Text("Canvas/WinnerScreen/GameWinScreen/WinnerText"));
-        UntilScene(online ? "LobbyScene" : "StartScene");
+        UntilScene(online ? "LobbyScene" : "LobiScene");
         if (online) Until(() => Server.Backend.Players[0].winnings == winnings + 9, "the win paid");
     }
 
