@@ -158,7 +158,7 @@ public class MatchTests : GameTest
         Assert.Equal(("Ravi", "Priya"), (Text("Canvas/Lobby/Avatar1/name"), Text("Canvas/Lobby/Avatar2/name")));
         Assert.True(Active("Canvas/Lobby/Avatar2/coin_2/GameOverAni"), "the stake goes to the opponent");
         Until(() => Active("Canvas/Lobby/Winner2"), "the result");
-        Assert.Equal(lost + 1, P(Ravi).lose);
+        Until(() => P(Ravi).lose == lost + 1, "the loss counted");
         Do("tap Canvas/Lobby/Rematch");
         Until(() => Active("Canvas/Lobby/NotEnough"), "the rematch refused");
         Assert.False(Active("Canvas/Lobby/MyChat"));
