@@ -68,7 +68,7 @@ public class LoginManager : MonoBehaviour {
                     DataManager.Instance.PhoneNumber = res["phone"];
                     DataManager.Instance.myAvatarUrl = res["avatar"];
 
-                    PlayerPrefs.SetString("password", res["password"]);
+                    PlayerPrefs.DeleteKey("password");
                     PlayerPrefs.SetString("nickname", DataManager.Instance.UserName);
                     PlayerPrefs.SetString("id", DataManager.Instance.UserID);
                     PlayerPrefs.SetString("myAvatarUrl", DataManager.Instance.myAvatarUrl);
@@ -213,7 +213,7 @@ public class LoginManager : MonoBehaviour {
                     DataManager.Instance.PhoneNumber = _Res["phone"];
                     DataManager.Instance.myAvatarUrl = _Res["avatar"];
 
-                    PlayerPrefs.SetString("password", _Res["password"]);
+                    PlayerPrefs.DeleteKey("password");
                     PlayerPrefs.SetString("nickname", DataManager.Instance.UserName);
                     PlayerPrefs.SetString("id", DataManager.Instance.UserID);
                     PlayerPrefs.SetString("myAvatarUrl", DataManager.Instance.myAvatarUrl);

@@ -114,7 +114,7 @@ public class MobileRegisterManager : MonoBehaviour {
 
             }
             catch (Exception e1) {
-
+                loading.SetActive(false);
             }
 
         }
@@ -170,7 +170,7 @@ public class MobileRegisterManager : MonoBehaviour {
             }
             catch (Exception e1)
             {
-
+                loading.SetActive(false);
             }
 
         }

@@ -115,7 +115,7 @@ public class OTPContainer : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("TAG", "VERIFY_OTP");
-        form.AddField("record", this.otpRecordID);
+        form.AddField("record", this.otpRecordID ?? "");
         form.AddField("otp", UserPanel.GetComponent<InputField>().text);
         APIManager.getInstance.startRequest(form,getOtpNumber);
     }

@@ -223,7 +223,7 @@ public class RegisterManager : MonoBehaviour
                 ConfirmPassword.GetComponent<InputField>().text = "";
             }
         }
-        if (!Regex.IsMatch(regEmail, "^(?(\")(\".+?(?<!\\\\)\"@)|(([0-9a-z]((\\.(?!\\.))|[-!#\\$%&'\\*\\+/=\\?\\^`\\{\\}\\|~\\w])*)(?<=[0-9a-z])@))(?(\\[)(\\[(\\d{1,3}\\.){3}\\d{1,3}\\])|(([0-9a-z][-\\w]*[0-9a-z]*\\.)+[a-z0-9][\\-a-z0-9]{0,22}[a-z0-9]))$"))
+        if (!Regex.IsMatch(regEmail, "^(?(\")(\".+?(?<!\\\\)\"@)|(([0-9a-z]((\\.(?!\\.))|[-!#\\$%&'\\*\\+/=\\?\\^`\\{\\}\\|~\\w])*)(?<=[0-9a-z])@))(?(\\[)(\\[(\\d{1,3}\\.){3}\\d{1,3}\\])|(([0-9a-z][-\\w]*[0-9a-z]*\\.)+[a-z0-9][\\-a-z0-9]{0,22}[a-z0-9]))$", RegexOptions.IgnoreCase))
         {
             emailCheck = false;
             invalidEmail.SetActive(true);
@@ -294,7 +294,7 @@ public class RegisterManager : MonoBehaviour
         PlayerPrefs.SetString("Sound", "1");
         PlayerPrefs.SetString("Notify", "1");
         PlayerPrefs.SetString("phone", regPhone);
-        PlayerPrefs.SetString("password", regPassword);
+        PlayerPrefs.DeleteKey("password");
         PlayerPrefs.SetString("nickname", regName);
         PlayerPrefs.SetString("email", regEmail);
 

@@ -204,7 +204,7 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
     {
         SimpleJSON.JSONNode data = evt["data"];
         print("AppVersion : " + (string)data["apk_version"]);
-        if (float.Parse(Application.version) == float.Parse((string)data["apk_version"]))
+        if (Application.version == (string)data["apk_version"])
         {
             DataManager.Instance.IsUpdatedVersion = true;
         }
@@ -231,6 +231,7 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
         yield return url;
         DataManager.Instance.MyAvatar = textFb2;
         url.LoadImageIntoTexture(textFb2);
+        url.Dispose();
         ProfileBtnImg.texture = DataManager.Instance.MyAvatar;
     }
 
@@ -368,6 +369,7 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
             if (temp["adminMessages"] != "Null")
             {
                 DateTime date = Convert.ToDateTime((string)temp["createdate"]);
+                while (TempList.ContainsKey(date)) date = date.AddTicks(1);
                 TempList.Add(date, (string)temp["adminMessages"]);
                 DateList.Add(date);
                 checkPic.SetActive(true);
@@ -385,6 +387,7 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
             if(temp["adminMsg"] != "")
             {
                 DateTime date = Convert.ToDateTime((string)temp["createdate"]);
+                while (TempList.ContainsKey(date)) date = date.AddTicks(1);
                 TempList.Add(date, (string)temp["adminMsg"]);
                 DateList.Add(date);
                 if (i == 0)

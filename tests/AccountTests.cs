@@ -59,6 +59,7 @@ public class AccountTests : GameTest
         Assert.Equal("", Text("Canvas/LoginPanel/Password"));
         LogIn(Ravi, "ravi123");
         Assert.Equal(("1", "Ravi", Ravi), (DataManager.Instance.UserID, DataManager.Instance.UserName, PlayerPrefs.GetString("phone")));
+        Assert.False(PlayerPrefs.HasKey("password"), "no password kept on the device");
         Assert.NotNull(Server.Backend.Players[0].loginMark);
     }
 
@@ -86,15 +87,16 @@ public class AccountTests : GameTest
             "type " + form + "NickName Asha", "type " + form + "PhoneNumber 9123456780", "type " + form + "ReferCode 761075",
             "tap " + form + "RegisterBtn");
         Assert.True(Active(form + "InvalidEmail") && Active(form + "InvalidPassword"));
-        Do("type " + form + "Email asha@example.com", "type " + form + "Password asha12", "type " + form + "ConfirmPassword asha12",
+        Do("type " + form + "Email Asha@Example.com", "type " + form + "Password asha12", "type " + form + "ConfirmPassword asha12",
             "tap " + form + "RegisterBtn");
         Until(() => Active(form + "InvalidPhone"), "the taken-phone warning");
         Assert.Equal("This phone number is already registered.", Text(form + "InvalidPhone/Text"));
         Do("type " + form + "PhoneNumber 9000000001", "tap " + form + "RegisterBtn");
         UntilScene("StartScene");
         var p = Server.Backend.Players.Single(x => x.phone == "9000000001");
-        Assert.Equal(("asha@example.com", "asha12", "Asha"), (p.email, p.password, p.nickname));
+        Assert.Equal(("Asha@Example.com", "asha12", "Asha"), (p.email, p.password, p.nickname));
         Assert.Equal(p.id.ToString(), DataManager.Instance.UserID);
+        Assert.False(PlayerPrefs.HasKey("password"), "no password kept on the device");
         Until(() => Active("Canvas/Start/ReferMessage"), "the refer bonus message");
         Assert.Equal((10, 20), (p.bonus, Server.Backend.Players[0].bonus));
     }
