@@ -416,7 +416,7 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
     }
     public void DecideAndDisplay_Winner()
     {
-        if (check)
+        if (check || DataManager.Instance.GameOver)
             return;
         check = true;
         if (DataManager.Instance.SoundPermission)

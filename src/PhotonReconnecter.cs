@@ -67,7 +67,7 @@ public class PhotonReconnecter : MonoBehaviourPunCallbacks
         PhotonNetwork.JoinRoom(PhotonConnect.Instance.roomName,null);
     }
 
-    void OnPhotonRandomJoinFailed()
+    public override void OnJoinRoomFailed(short returnCode, string message)
     {
         PhotonConnect.Instance.DebugText.text = "OnJoinRoom Failed. --------- ";
     }

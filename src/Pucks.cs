@@ -1,6 +1,7 @@
 using Photon.Pun;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -67,8 +68,9 @@ using UnityEngine.UI;
         startPositions.Clear();
     }
     /// <summary>
-    /// Picks the free start spot with the lowest priority below 10; later spots only win with a
-    /// strictly lower value. If no spot is free the puck stays inactive, yet Reset still runs.
+    /// Picks the free start spot (no other puck within one diameter) with the lowest priority below
+    /// 10; later spots only win with a strictly lower value. If no spot is free the puck stays
+    /// inactive, yet Reset still runs.
     /// </summary>
     public void ReturnToBoard()
     {
@@ -76,7 +78,7 @@ using UnityEngine.UI;
         Debug.Log("Will Try to Spawn Puck");
         foreach(KeyValuePair<Pucks,StartPosition> puck in startPositions)
         {
-            if (IsPositionFree(puck.Key, puck.Value.position) && puck.Value.priority < posPriority)
+            if (startPositions.Keys.All(other => other == this || IsPositionFree(other, puck.Value.position)) && puck.Value.priority < posPriority)
             {
                 posPriority = puck.Value.priority;
                 gameObject.SetActive(true);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -74,7 +75,7 @@ public class PucksAI : MonoBehaviour
         Debug.Log("Will Try to Spawn Puck");
         foreach (var startPosition in startPositions)
         {
-            if (IsPositionFree(startPosition.Key, startPosition.Value.position) && startPosition.Value.priority < priority)
+            if (startPositions.Keys.All(other => other == this || IsPositionFree(other, startPosition.Value.position)) && startPosition.Value.priority < priority)
             {
                 priority = startPosition.Value.priority;
                 // If no spot passes the check, the puck stays inactive, but Reset below still
@@ -90,8 +91,9 @@ public class PucksAI : MonoBehaviour
     }
 
     /// <summary>
-    /// A spot is free when the puck registered for it sits at least one diameter from it. For
-    /// example, a puck 30 right and 40 up is 50 away, which is below 55.5, so the spot is not free.
+    /// A spot is free of a puck that sits at least one diameter from it; ReturnToBoard asks this of
+    /// every other puck. For example, a puck 30 right and 40 up is 50 away, which is below 55.5, so
+    /// the spot is not free.
     /// </summary>
     private static bool IsPositionFree(PucksAI pucks, Vector2 position)
     {

@@ -113,7 +113,7 @@ public class RightCoinCounter : MonoBehaviour {
                         print("Add ==" + WinnerCoins);
                     }
 
-                    CoinText.text = "" + DataManager.Instance.RightCoins;
+                    CoinText.text = "" + count;
 
                     if (count == WinnerCoins)
                     {

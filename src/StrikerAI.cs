@@ -193,8 +193,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
     /// <summary>
     /// Sweeps the AI aim every frame once the striker has stopped. A circle the striker's radius is
     /// cast from dot1, away from dot10. The loop ends, and a shot is scheduled for 1 s later, when
-    /// the cast first meets a white or red puck. If no such puck is ever met, the loop keeps
-    /// running.
+    /// the cast first meets a white or red puck, or else when the sweep is over, along its last aim.
     /// </summary>
     IEnumerator IncreaseArrowPos()
     {
@@ -265,6 +264,11 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                         Invoke("AIMove",1f);
                         break;
                     }                    
+                }
+                if (check1 && value_X <= -200)
+                {
+                    Invoke("AIMove", 1f);
+                    break;
                 }
             }
             yield return null;                    

@@ -48,7 +48,7 @@ public class TotalCoinEffect : MonoBehaviour {
                 {
                     color.a += 0.5f;
                     transform.GetComponent<Image>().color = color;
-                    if (transform.GetComponent<Image>().color.a == 255)
+                    if (transform.GetComponent<Image>().color.a >= 1)
                     {
                         check = false;
                         break;
@@ -65,7 +65,7 @@ public class TotalCoinEffect : MonoBehaviour {
                 {
                     color.a += 0.5f;
                     transform.GetComponent<Image>().color = color;
-                    if (transform.GetComponent<Image>().color.a == 255)
+                    if (transform.GetComponent<Image>().color.a >= 1)
                     {
                         check = false;
                         break;
@@ -82,7 +82,7 @@ public class TotalCoinEffect : MonoBehaviour {
             {
                 color.a -= 0.3f;
                 transform.GetComponent<Image>().color = color;
-                if (transform.GetComponent<Image>().color.a == 0)
+                if (transform.GetComponent<Image>().color.a <= 0)
                 {
                     break;
                 }

@@ -59,6 +59,7 @@ public class TotalCoinsCounter : MonoBehaviour
                         count += 200;
                     }
 
+                    count = Mathf.Min(count, DataManager.Instance.WinningCoins);
                     CoinText.text = "" + count;
 
                     print("stopcal --- " + DataManager.Instance.WinningCoins);

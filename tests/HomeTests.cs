@@ -312,7 +312,7 @@ public class HomeTests : GameTest
         Open();
         Do("scene LobbyScene");
         var counters = new[] { "Canvas/Lobby/Avatar2/coin_2", "Canvas/Lobby/TotalCoins", "Canvas/Lobby/CoinImage" }.Select(Find).ToArray();
-        foreach (var room in new[] { "Room0", "Room1", "Room3", "Room6" })   // fees 5, 20, 100, 1000: each step size
+        foreach (var room in new[] { "Room0", "Room1", "Room3", "Room4", "Room6" })   // fees 5, 20, 100, 250, 1000: each step size, and 20s up to 450
         {
             Do("tap Canvas/Price/" + room);
             foreach (var c in counters) c.SetActive(true);
@@ -324,6 +324,11 @@ public class HomeTests : GameTest
             Assert.True(counters[2].GetComponent<Image>().color.a > 0, room + " coin image shown");
             foreach (var c in counters) c.SetActive(false);
         }
+        // After a game, with a rematch asked for again, the coin image fades in and then out.
+        (DataManager.Instance.GameOver, Find("Canvas/Lobby").GetComponent<LobbyScreenController>().receive_RematchClickedAgain) = (true, true);
+        counters[2].SetActive(true);
+        Do("wait 4");
+        Assert.True(counters[2].GetComponent<Image>().color.a <= 0, "the coin image faded out");
     }
 
     [Fact]

@@ -122,6 +122,18 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void ComputerShootsAfterItsSweepMeetsNoWhiteOrRedPuck()
+    {
+        Open();
+        UnityEngine.Random.InitState(7);
+        Do("scene GameScene", "wait 0.1");
+        foreach (var puck in Enumerable.Range(0, 9).Select(i => "puck_w" + i).Append("puck_red")) Find("Canvas/Board/Pucks/" + puck).SetActive(false);
+        Shoot("Canvas/Board/Striker", 0, -40);
+        Until(() => Active("Canvas/WhiteSelect"), "the computer's turn");
+        Until(() => GameManagerAI.Instance.strikerAI.isReleased, "the computer's shot", 30);
+    }
+
+    [Fact]
     public void FriendsRoomIsMadeWithACodeAndJoinedByIt()
     {
         Open();
@@ -218,6 +230,7 @@ public class MatchTests : GameTest
             Live(() => Active("Canvas/WinnerScreen"), "the win", two);
         }
         Win();
+        GameManager.Instance.OnEvent(new ExitGames.Client.Photon.EventData { Code = 26 });   // she leaves the game he has won
         Assert.Equal("YOU WIN!", Text("Canvas/WinnerScreen/GameWinScreen/WinnerText"));
         Sees(two, "OPPONENT WINS!");
         Live(() => P(Ravi).winnings == winnings + 9, "the win paid", two);
@@ -226,6 +239,7 @@ public class MatchTests : GameTest
         Live(() => Scene == "LobbyScene" && Active("Canvas/Lobby/Winner1"), "the result", two);
         Sees(two, "Your opponent wins.");
         Live(() => (P(Ravi).win, P(Priya).lose) == (wins + 1, losses + 1), "the result counted", two);
+        Assert.Equal(winnings + 9, P(Ravi).winnings);   // paid once
         Do("tap Canvas/Lobby/Rematch");
         Live(() => Active("Canvas/Lobby/MyChat"), "the rematch asked", two);
         Sees(two, "[popup] I want to play again !");   // her lobby shows his wish

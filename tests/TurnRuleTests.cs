@@ -116,6 +116,8 @@ public class TurnRuleTests : GameTest
     public void ReturnedPuckTakesTheFirstFreeStartSpot()
     {
         Board(true);
+        Do("scene MultiplayerGameScene", "wait 0.1");   // a new game's board: the spots of the one before went with it
+        board = Find("Canvas/Board").transform;
         Pocket("puck_b3");
         var b3 = Puck("puck_b3");
         Assert.False(b3.gameObject.activeSelf);
@@ -127,5 +129,8 @@ public class TurnRuleTests : GameTest
         Pocket("puck_b8");
         Puck("puck_b8").GetComponent<Pucks>().ReturnToBoard();
         Assert.Equal(new Vector2(57, 0), ((RectTransform)Puck("puck_b8")).anchoredPosition);   // w0's spot comes first
+        Pocket("puck_b7");
+        Puck("puck_b7").GetComponent<Pucks>().ReturnToBoard();
+        Assert.Equal(new Vector2(0, -98.7f), ((RectTransform)Puck("puck_b7")).anchoredPosition);   // b8 stands on w0's spot
     }
 }
