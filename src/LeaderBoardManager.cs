@@ -236,12 +236,14 @@ public class LeaderBoardManager : MonoBehaviour
         {
             // index must be within the length of the leaderBoardAvatar arrays and the scroll's
             // child count, or this throws.
+            Destroy(DataManager.Instance.leaderBoardAvatar1[index]);
             DataManager.Instance.leaderBoardAvatar1[index] = textFb2;
             dailyScroll.transform.GetChild(index).Find("Avatar").GetComponent<RawImage>().texture = DataManager.Instance.leaderBoardAvatar1[index];
         }
 
         if (dateCheck == 2)
         {
+            Destroy(DataManager.Instance.leaderBoardAvatar2[index]);
             DataManager.Instance.leaderBoardAvatar2[index] = textFb2;
             weeklyScroll.transform.GetChild(index).Find("Avatar").GetComponent<RawImage>().texture = DataManager.Instance.leaderBoardAvatar2[index];
             if (index == 0 || index == 1 || index == 2)
@@ -253,6 +255,7 @@ public class LeaderBoardManager : MonoBehaviour
 
         if (dateCheck == 3)
         {
+            Destroy(DataManager.Instance.leaderBoardAvatar3[index]);
             DataManager.Instance.leaderBoardAvatar3[index] = textFb2;
             monthlyScroll.transform.GetChild(index).Find("Avatar").GetComponent<RawImage>().texture = DataManager.Instance.leaderBoardAvatar3[index];
             if (index == 0 || index == 1 || index == 2)
@@ -262,6 +265,7 @@ public class LeaderBoardManager : MonoBehaviour
         }
 
         url.LoadImageIntoTexture(textFb2);
+        url.Dispose();
     }
 
     public void OnClickLeaderBoardButton()
@@ -278,8 +282,10 @@ public class LeaderBoardManager : MonoBehaviour
         second_price.text = "5% of Earned Coins";
         third_price.text = "2% of Earned Coins";
         Dictionary<string, string> day = new Dictionary<string, string>();
-        // dateData is only set by the socket event, so calling this before any result arrives
-        // throws on null.
+        // dateData is only set by the socket event, so before any result arrives the footer is
+        // left as it is.
+        if (dateData == null)
+            return;
         myLB_no.text = (dateData.Count + 1).ToString();
         myLB_name.text = DataManager.Instance.UserName;
         myLB_phone.text = DataManager.Instance.PhoneNumber;
@@ -313,6 +319,8 @@ public class LeaderBoardManager : MonoBehaviour
         second_price.text = "5% of Earned Coins";
         third_price.text = "2% of Earned Coins";
         Dictionary<string, string> week = new Dictionary<string, string>();
+        if (weekData == null)
+            return;
         myLB_no.text = (weekData.Count + 1).ToString();
         myLB_name.text = DataManager.Instance.UserName;
         myLB_phone.text = DataManager.Instance.PhoneNumber;
@@ -346,6 +354,8 @@ public class LeaderBoardManager : MonoBehaviour
         second_price.text = "10% of Earned Coins";
         third_price.text = "5% of Earned Coins";
         Dictionary<string, string> month = new Dictionary<string, string>();
+        if (monthData == null)
+            return;
         myLB_no.text = (monthData.Count + 1).ToString();
         myLB_name.text = DataManager.Instance.UserName;
         myLB_phone.text = DataManager.Instance.PhoneNumber;

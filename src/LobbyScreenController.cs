@@ -551,6 +551,7 @@ public class LobbyScreenController :  MonoBehaviourPunCallbacks, IOnEventCallbac
 
         DataManager.Instance.OpponentAvatar = textFb2;
         url.LoadImageIntoTexture(textFb2);
+        url.Dispose();
         Avatar_2.GetComponent<RawImage>().texture = DataManager.Instance.OpponentAvatar;
     }
     public void onClickRematchButton()

@@ -367,7 +367,7 @@ public class LudoGameManager : MonoBehaviour {
             this.CurrentUser.Name = name;
             this.CurrentUser.Mobile = mobile;
             this.CurrentUser.Password = password;
-            this.CurrentUser.Coin = float.Parse(coin);
+            this.CurrentUser.Coin = float.Parse(coin, System.Globalization.CultureInfo.InvariantCulture);
             this.CurrentUser.RefralCode = r_code;
             this.CurrentUser.Email = email;
             this.CurrentUser.Avatar = image;
@@ -377,7 +377,7 @@ public class LudoGameManager : MonoBehaviour {
             // integer is false.
             this.CurrentUser.PaidUser = int.Parse(firstPayment) == 1;
             this.CurrentUser.GoogleUser = int.Parse(isGoogleUser) == 1;
-            this.CurrentUser.DepositCoin = float.Parse(depositCoin);
+            this.CurrentUser.DepositCoin = float.Parse(depositCoin, System.Globalization.CultureInfo.InvariantCulture);
             string fcm = (string)data["fcm"]??"";
 
             // A server-side FCM value that differs from the locally stored one asks APIManager to
@@ -573,8 +573,8 @@ public class LudoGameManager : MonoBehaviour {
             this.AdImage = (string)data1["ads"] ?? "";
             this.AdURL = (string)data1["ad_link"] ?? "";
             // The version check only applies when ForceUpdate is non-zero; versions are compared
-            // as floats, so "1.10" and "1.1" are equal.
-            if ((float.Parse(data1["app_version"]) == float.Parse(Application.version)) || ForceUpdate == 0)
+            // as written, so "1.10" and "1.1" differ.
+            if (((string)data1["app_version"] == Application.version) || ForceUpdate == 0)
             {
                 if (this.GameRunning)
                 {

@@ -54,6 +54,7 @@ public class ReportManager : MonoBehaviour
         data.Add("TAG", "SUBMIT_REPORT");
         JSONObject jsonData = new JSONObject(data);
         APIManager.getInstance.startRequest(jsonData, null);
+        strReport = "";
         print("already send it------ : " + DataManager.Instance.myRoomID);
         // The panel closes half a second after the request starts; the response callback is null.
         Invoke("DisActive", 0.5f);

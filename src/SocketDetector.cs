@@ -20,10 +20,9 @@ public class SocketDetector : MonoBehaviour
     public LobbyScreenController lobbyScreenController;
     public Lobby_btnController lobby_BtnController;
 
-    private void Start()
+    private void OnEnable()
     {
-        // Subscribed in Start but removed in OnDisable, so after a disable and re-enable these
-        // handlers stay unsubscribed.
+        // Subscribed on each enable and removed in OnDisable.
         APIManager.onFriendRoomCheckResult += OnFriendRoomCheckResult;
         APIManager.onCreateRoomCheckResult += OnRoomCheckResult;
         APIManager.onRematchRoomCheckResult += OnRematchRoomCheckResult;

@@ -36,8 +36,7 @@ public class WhatsAppScript : MonoBehaviour
     public GameObject loading;
 
     /// <summary>
-    /// Runs on every enable without clearing old cells, so reopening the panel adds the groups
-    /// again.
+    /// Runs on every enable; the cells of the earlier opening are cleared first.
     /// </summary>
     void OnEnable()
     {
@@ -61,7 +60,8 @@ public class WhatsAppScript : MonoBehaviour
     void getWhatsAppGroup()
     {
         loading.SetActive(false);
-        // A null list throws on Count and is swallowed, so no popup appears in that case.
+        foreach (Transform cell in Container) Destroy(cell.gameObject);
+        // A null or malformed list throws and gets the same popup as an empty one.
         try
         {
             JSONNode data = LudoGameManager.getInstance.WhatsApp;
@@ -88,7 +88,7 @@ public class WhatsAppScript : MonoBehaviour
         }
         catch (System.Exception)
         {
-
+            PopUpController.getInstance.showPopUp("No WhatsApp group found. please try again later.");
         }
 
 

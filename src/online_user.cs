@@ -11,10 +11,8 @@ public class online_user : MonoBehaviour {
     private void OnEnable()
     {
         socketIO = GameObject.Find("SocketIO").GetComponent<SocketIOComponent>();
-        challengeBtn.onClick.AddListener(() =>
-        {
-            OnClickChallengeRequest();
-        });
+        challengeBtn.onClick.RemoveListener(OnClickChallengeRequest);
+        challengeBtn.onClick.AddListener(OnClickChallengeRequest);
     }
 
     public void OnClickChallengeRequest()
