@@ -116,7 +116,7 @@ public class PersonalProfile : MonoBehaviour
     }
     public void ComplaintAction()
     {
-        Application.OpenURL(PlayerPrefs.GetString("ABOUT_US"));
+        Application.OpenURL(PlayerPrefs.GetString("SUPPORT_LINK"));
         transform.gameObject.SetActive(false);
     }
     public void LogoutAction() {

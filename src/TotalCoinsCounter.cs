@@ -29,7 +29,8 @@ public class TotalCoinsCounter : MonoBehaviour
 
         DataManager.Instance.WinningCoins = DataManager.Instance.GameFee * 2 * 90 / 100;
 
-        StartCoroutine(CoinCount());
+        if (this.gameObject.activeSelf)
+            StartCoroutine(CoinCount());
     }
 
     IEnumerator CoinCount()
