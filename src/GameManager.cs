@@ -80,7 +80,7 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
     public bool isConnected;
     public bool isPlayerDisconnected;
     public bool isReEnterRoom;
-    bool check;
+    bool winnerDecided;
     public bool soundCheck;
     public PuckManager PM;
 
@@ -193,7 +193,7 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
     }
     public void OnEvent(EventData photonEvent)
     {
-        byte eventCode = (byte)photonEvent.Code;
+        byte eventCode = photonEvent.Code;
         if (eventCode == 10)//TimeOutCheck
         {
             Receive_TimeOut = (bool)photonEvent.CustomData;
@@ -248,10 +248,10 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
             countInfo[0] = scoreBlack;
             countInfo[1] = scoreWhite;
             PhotonNetwork.RaiseEvent(25, countInfo, reliable_sender, sendOptions);
-            bool[] _isWhiteTurn = new bool[2];
-            _isWhiteTurn[0] = IsWhiteTurn;
-            _isWhiteTurn[1] = StrikerCheck;
-            PhotonNetwork.RaiseEvent(23, _isWhiteTurn, reliable_sender, sendOptions);
+            bool[] turnInfo = new bool[2];
+            turnInfo[0] = IsWhiteTurn;
+            turnInfo[1] = StrikerCheck;
+            PhotonNetwork.RaiseEvent(23, turnInfo, reliable_sender, sendOptions);
             StrikerCheck = false;
             turnChangeTimer = 0f;
             myTimer.GetComponent<Image>().fillAmount = 0;
@@ -274,9 +274,9 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
         if (!PhotonNetwork.IsMasterClient && eventCode == 23)   // From Master
         {
             isConnected = true;
-            bool[] _isWhiteTurn = (bool[])photonEvent.CustomData; ;
-            IsWhiteTurn = _isWhiteTurn[0];
-            StrikerCheck = _isWhiteTurn[1];
+            bool[] turnInfo = (bool[])photonEvent.CustomData;
+            IsWhiteTurn = turnInfo[0];
+            StrikerCheck = turnInfo[1];
             TimeOutCheck = false;
             Receive_TimeOut = false;
             StrikerCheck = false;
@@ -298,9 +298,9 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
 
         if (eventCode == 25 && !PhotonNetwork.IsMasterClient)  //countInfo
         {
-            int[] _isWhiteTurn = (int[])photonEvent.CustomData;
-            scoreBlack = _isWhiteTurn[0];
-            scoreWhite = _isWhiteTurn[1];
+            int[] countInfo = (int[])photonEvent.CustomData;
+            scoreBlack = countInfo[0];
+            scoreWhite = countInfo[1];
             UpdateScores();
 
         }
@@ -365,8 +365,7 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
         if (isPlayerDisconnected && reconnectTimer > 0f && PhotonNetwork.IsMasterClient)
         {
             reconnectTimer -= Time.deltaTime;
-            int break_time = (int)reconnectTimer;
-            PhotonConnect.Instance.timerText.text = break_time.ToString();
+            PhotonConnect.Instance.timerText.text = ((int)reconnectTimer).ToString();
         }
     }
     void Get_all_puckPos_my()
@@ -416,9 +415,9 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
     }
     public void DecideAndDisplay_Winner()
     {
-        if (check || DataManager.Instance.GameOver)
+        if (winnerDecided || DataManager.Instance.GameOver)
             return;
-        check = true;
+        winnerDecided = true;
         if (DataManager.Instance.SoundPermission)
         {
             GameplayAudio[17].Play();
@@ -504,11 +503,11 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
             {
                 if (DataManager.Instance.RoomCreater)
                 {
-                    oppTimer.GetComponent<Image>().fillAmount = 0 + (turnChangeTimer / 20);
+                    oppTimer.GetComponent<Image>().fillAmount = turnChangeTimer / 20;
                 }
                 else
                 {
-                    myTimer.GetComponent<Image>().fillAmount = 0 + (turnChangeTimer / 20);
+                    myTimer.GetComponent<Image>().fillAmount = turnChangeTimer / 20;
                 }
             }
 
@@ -516,11 +515,11 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
             {
                 if (DataManager.Instance.RoomCreater)
                 {
-                    myTimer.GetComponent<Image>().fillAmount = 0 + (turnChangeTimer / 20);
+                    myTimer.GetComponent<Image>().fillAmount = turnChangeTimer / 20;
                 }
                 else
                 {
-                    oppTimer.GetComponent<Image>().fillAmount = 0 + (turnChangeTimer / 20);
+                    oppTimer.GetComponent<Image>().fillAmount = turnChangeTimer / 20;
                 }
             }
 
@@ -578,8 +577,8 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
                     if (!striker.checkBool)
                     {
                         striker.checkBool = true;
-                        PhotonNetwork.RaiseEvent(7, DataManager.Instance.PuckMoveCount, reliable_sender, sendOptions);
-                        PhotonNetwork.RaiseEvent(8, null, reliable_sender, sendOptions);
+                        PhotonNetwork.RaiseEvent((byte)EventCodesMirror.PuckMoveCount, DataManager.Instance.PuckMoveCount, reliable_sender, sendOptions);
+                        PhotonNetwork.RaiseEvent((byte)EventCodes.timerstart, null, reliable_sender, sendOptions);
                     }
                 }
 
@@ -590,16 +589,16 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
     {
         if (DataManager.Instance.SoundPermission)
         {
-            GameplayAudio[3].volume = .5f;
-            GameplayAudio[3].Stop();
+            GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].volume = .5f;
+            GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].Stop();
         }
 
         if ((((isWhiteTurn && WhitePuckCheck) && (StrikerCheck)) || ((isWhiteTurn && BlackPuckCheck) && (StrikerCheck))))
         {
             hasFouled = true;
             if (WhitePuckCheck) {
-                WhitePuckCheck = false // This works when puck pocketed after striker is released
-;            }
+                WhitePuckCheck = false; // This works when puck pocketed after striker is released
+            }
             if (BlackPuckCheck) {
                 BlackPuckCheck = false;  // works when puck is pocketed after striker is released 
             }
@@ -1114,15 +1113,15 @@ public class GameManager : Singelton<GameManager>, IOnEventCallback
 
     public bool IsAllPucksPotted()
     {
-        bool isAnyActive = true;
+        bool allPotted = true;
         foreach (Transform child in pucks.transform)
         {
             if (child.gameObject.activeInHierarchy)
             {
-                isAnyActive = false;
+                allPotted = false;
             }
         }
-        return isAnyActive;
+        return allPotted;
     }
 
     public void ShowWinnerScreen()

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// Turn controller for the computer-opponent mode. The shown code only flips isWhiteTurn, and the
+/// Turn controller for the computer-opponent mode. A turn change only flips isWhiteTurn, and the
 /// win text treats white as the opponent and black as the player.
 /// </summary>
 public class GameManagerAI : Singelton<GameManagerAI>
@@ -133,11 +133,11 @@ public class GameManagerAI : Singelton<GameManagerAI>
             {
                 // The fill grows from 0 toward 1 over 20 seconds. For example, at 5 s the fill is
                 // 0.25.
-                imageWhiteSelect.GetComponent<Image>().fillAmount = 0 + turnChangeTimer / 20f;
+                imageWhiteSelect.GetComponent<Image>().fillAmount = turnChangeTimer / 20f;
             }
             else
             {
-                imageBlackSelect.GetComponent<Image>().fillAmount = 0 + turnChangeTimer / 20f;
+                imageBlackSelect.GetComponent<Image>().fillAmount = turnChangeTimer / 20f;
             }
 
             // On timeout the turn passes without any scoring or foul evaluation. The rest of this
@@ -200,7 +200,7 @@ public class GameManagerAI : Singelton<GameManagerAI>
         }
         else
         {
-            imageBlackSelect.GetComponent<Image>().fillAmount = 1; ;
+            imageBlackSelect.GetComponent<Image>().fillAmount = 1;
             imageBlackSelect.SetActive(true);
             imageWhiteSelect.SetActive(false);
         }
@@ -226,12 +226,12 @@ public class GameManagerAI : Singelton<GameManagerAI>
 
     public void NewTurn()
     {
-        // The sound at index 3 is stopped here, before the GameOver check, so it is silenced even
+        // The strike sound is stopped here, before the GameOver check, so it is silenced even
         // after the game has ended.
         if (DataManager.Instance.SoundPermission)
         {
-            AMI.GameplayAudio[3].volume = 0.5f;
-            AMI.GameplayAudio[3].Stop();
+            AMI.GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].volume = 0.5f;
+            AMI.GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].Stop();
         }
         
         if (GameOver)
@@ -759,17 +759,17 @@ public class GameManagerAI : Singelton<GameManagerAI>
 
     public bool IsAllPucksPotted()
     {
-        bool flag = true;
+        bool allPotted = true;
         // Counts as all potted only if no child of pucks is active in the hierarchy. An empty
         // container returns true.
         foreach (Transform t in pucks.transform)
         {
 
             if (t.gameObject.activeInHierarchy)
-                flag = false;
+                allPotted = false;
         }
 
-        return flag;
+        return allPotted;
     }
 
     public void ShowWinnerScreen()

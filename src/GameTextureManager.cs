@@ -59,7 +59,7 @@ public class GameTextureManager : MonoBehaviourPunCallbacks
         string puckLoadPath = "pucks/" + DataManager.Instance.oppPuckID.ToString();
         string strikerLoadPath = "strikers/" + DataManager.Instance.oppStrikerID.ToString();
 
-        DataManager.Instance.oppPuck = Resources.Load<Texture2D>(puckLoadPath); ;
+        DataManager.Instance.oppPuck = Resources.Load<Texture2D>(puckLoadPath);
         DataManager.Instance.oppStriker = Resources.Load <Texture2D> (strikerLoadPath);
 
         myPuckCountImage.texture = DataManager.Instance.MyPuck;

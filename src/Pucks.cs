@@ -76,13 +76,13 @@ using UnityEngine.UI;
     {
         int posPriority = 10;
         Debug.Log("Will Try to Spawn Puck");
-        foreach(KeyValuePair<Pucks,StartPosition> puck in startPositions)
+        foreach(KeyValuePair<Pucks,StartPosition> spot in startPositions)
         {
-            if (startPositions.Keys.All(other => other == this || IsPositionFree(other, puck.Value.position)) && puck.Value.priority < posPriority)
+            if (startPositions.Keys.All(other => other == this || IsPositionFree(other, spot.Value.position)) && spot.Value.priority < posPriority)
             {
-                posPriority = puck.Value.priority;
+                posPriority = spot.Value.priority;
                 gameObject.SetActive(true);
-                rectTransform.anchoredPosition = puck.Value.position;
+                rectTransform.anchoredPosition = spot.Value.position;
                 Debug.Log("Spawned Puck");
             }
         }
@@ -94,9 +94,9 @@ using UnityEngine.UI;
     /// Free means the given puck's centre is at least one diameter away; for example, 55.5 apart
     /// counts as free, 55.4 does not.
     /// </summary>
-    private static bool IsPositionFree(Pucks pucks, Vector2 position)
+    private static bool IsPositionFree(Pucks other, Vector2 position)
     {
-        return Mathf.Sqrt((position.x - pucks.rectTransform.anchoredPosition.x) * (position.x - pucks.rectTransform.anchoredPosition.x) + (position.y - pucks.rectTransform.anchoredPosition.y) * (position.y - pucks.rectTransform.anchoredPosition.y)) >= DIAMETER;
+        return Mathf.Sqrt((position.x - other.rectTransform.anchoredPosition.x) * (position.x - other.rectTransform.anchoredPosition.x) + (position.y - other.rectTransform.anchoredPosition.y) * (position.y - other.rectTransform.anchoredPosition.y)) >= DIAMETER;
     }
     public void Reset()
     {

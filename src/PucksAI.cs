@@ -73,15 +73,15 @@ public class PucksAI : MonoBehaviour
         int priority = 10;
         
         Debug.Log("Will Try to Spawn Puck");
-        foreach (var startPosition in startPositions)
+        foreach (var spot in startPositions)
         {
-            if (startPositions.Keys.All(other => other == this || IsPositionFree(other, startPosition.Value.position)) && startPosition.Value.priority < priority)
+            if (startPositions.Keys.All(other => other == this || IsPositionFree(other, spot.Value.position)) && spot.Value.priority < priority)
             {
-                priority = startPosition.Value.priority;
+                priority = spot.Value.priority;
                 // If no spot passes the check, the puck stays inactive, but Reset below still
                 // runs.
                 gameObject.SetActive(true);
-                rectTransform.anchoredPosition = startPosition.Value.position;
+                rectTransform.anchoredPosition = spot.Value.position;
 
                 Debug.Log("Spawned Puck");
             }
@@ -95,9 +95,9 @@ public class PucksAI : MonoBehaviour
     /// every other puck. For example, a puck 30 right and 40 up is 50 away, which is below 55.5, so
     /// the spot is not free.
     /// </summary>
-    private static bool IsPositionFree(PucksAI pucks, Vector2 position)
+    private static bool IsPositionFree(PucksAI other, Vector2 position)
     {
-        return Mathf.Sqrt(Mathf.Pow(position.x - pucks.rectTransform.anchoredPosition.x, 2) + Mathf.Pow(position.y - pucks.rectTransform.anchoredPosition.y, 2)) >= DIAMETER;
+        return Mathf.Sqrt(Mathf.Pow(position.x - other.rectTransform.anchoredPosition.x, 2) + Mathf.Pow(position.y - other.rectTransform.anchoredPosition.y, 2)) >= DIAMETER;
     }
 
     /// <summary>
@@ -169,10 +169,10 @@ public class PucksAI : MonoBehaviour
     {
         if (poolPosition != null && isPooled == true)
         {
-            if (rectTransform.transform.position != poolPosition.transform.position)
+            if (rectTransform.position != poolPosition.transform.position)
             {
                 // The step is poolSpeed per frame, so the slide speed depends on the frame rate.
-                rectTransform.position = Vector3.MoveTowards(rectTransform.transform.position, poolPosition.transform.position, poolSpeed);
+                rectTransform.position = Vector3.MoveTowards(rectTransform.position, poolPosition.transform.position, poolSpeed);
             }
         }
 

@@ -423,7 +423,7 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
             }
         }
 
-        DateList = DateList.OrderByDescending(x => x.Date).ThenByDescending(x => x.TimeOfDay).ToList(); ;
+        DateList = DateList.OrderByDescending(x => x.Date).ThenByDescending(x => x.TimeOfDay).ToList();
 
         foreach (DateTime date in DateList)
         {

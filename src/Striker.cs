@@ -371,30 +371,29 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 				{
 					if (multiplayerDataArray.Count > 0)
 					{
-						Vector2[] receivedPositionArray;
-						receivedPositionArray = (Vector2[])multiplayerDataArray[0];
+						Vector2[] receivedPositionArray = (Vector2[])multiplayerDataArray[0];
 						multiplayerDataArray.RemoveAt(0);
 						PuckManager pm = GameObject.Find("PuckManager").GetComponent<PuckManager>();
 						// Each snapshot alternates [position, velocity] for each puck, so puck i
 						// reads elements 2i and 2i+1. If the array has an odd length, its last
 						// element is ignored.
-						for (int increment = 0; increment <= receivedPositionArray.Length - 2; increment = increment + 2)
+						for (int index = 0; index <= receivedPositionArray.Length - 2; index = index + 2)
 						{
 							if ((DataManager.Instance.RoomCreater && GameManager.Instance.isWhiteTurn) || (!DataManager.Instance.RoomCreater && !GameManager.Instance.isWhiteTurn))
 							{
-								float OppScreenWidthReceived = (float)DataManager.Instance.OppPhoneWidth;
-								float OppScreenHeightReceived = (float)DataManager.Instance.OppPhoneHeight;
-								float ScreenWidthReceived = (float)Screen.width;
-								float ScreenHeightReceived = (float)Screen.height;
+								float oppScreenWidth = DataManager.Instance.OppPhoneWidth;
+								float oppScreenHeight = DataManager.Instance.OppPhoneHeight;
+								float screenWidth = Screen.width;
+								float screenHeight = Screen.height;
 								// The x value is mirrored and rescaled by width: with both screens
 								// 1080 wide, x = 200 maps to 1080 - 200 = 880. The y value is
 								// mirrored and scaled by the width ratio, then centred vertically
 								// on the board.
-								pm.pucks[increment / 2].transform.position = new Vector2(-(receivedPositionArray[increment].x * ScreenWidthReceived) / OppScreenWidthReceived + ScreenWidthReceived, -(receivedPositionArray[increment].y * ScreenHeightReceived) / OppScreenHeightReceived * ScreenWidthReceived / OppScreenWidthReceived * OppScreenHeightReceived / ScreenHeightReceived + (ScreenHeightReceived + ScreenWidthReceived / OppScreenWidthReceived * OppScreenHeightReceived) / 2);
+								pm.pucks[index / 2].transform.position = new Vector2(-(receivedPositionArray[index].x * screenWidth) / oppScreenWidth + screenWidth, -(receivedPositionArray[index].y * screenHeight) / oppScreenHeight * screenWidth / oppScreenWidth * oppScreenHeight / screenHeight + (screenHeight + screenWidth / oppScreenWidth * oppScreenHeight) / 2);
 								// The velocity is negated for the mirror and scaled by the width
 								// ratio only, which keeps speed consistent with the rescaled
 								// positions.
-								pm.pucks[increment / 2].GetComponent<Rigidbody2D>().velocity = -receivedPositionArray[increment + 1] * ScreenWidthReceived / OppScreenWidthReceived;
+								pm.pucks[index / 2].GetComponent<Rigidbody2D>().velocity = -receivedPositionArray[index + 1] * screenWidth / oppScreenWidth;
 							}
 						}
 					}
@@ -538,7 +537,6 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 				// Converts the pointer from screen pixels into the parent's local space, centred
 				// on the parent's pivot, so it can be compared with anchoredPosition.
 				var localRatio = new Vector2(rt.rect.width / Screen.width, rt.rect.height / Screen.height);
-				Vector2.Scale((rectTransform.anchorMax + rectTransform.anchorMin) * 0.5f, new Vector2(Screen.width, Screen.height));
 				var mousePos = new Vector2(eventData.position.x * localRatio.x - rt.rect.width / 2, eventData.position.y * localRatio.y - rt.rect.height / 2);
 				float pullCoordinatesX = rectTransform.anchoredPosition.x - mousePos.x;
 				float pullCoordinatesY = rectTransform.anchoredPosition.y - mousePos.y;
@@ -660,7 +658,7 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 				rb.mass = 20f;
 				poolPosition = GameObject.Find("foul_top_left");
 				isPooled = true;
-				Anim.gameObject.GetComponent<Animator>().SetTrigger("Hide");
+				Anim.SetTrigger("Hide");
 				GameManager.Instance.foulScreen.SetActive(true);
 				GameManager.Instance.DelayFoulMessage();
 				StartCoroutine(PoolCoroutine());
@@ -673,7 +671,7 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 				rb.mass = 20f;
 				poolPosition = GameObject.Find("foul_top_right");
 				isPooled = true;
-				Anim.gameObject.GetComponent<Animator>().SetTrigger("Hide");
+				Anim.SetTrigger("Hide");
 				GameManager.Instance.foulScreen.SetActive(true);
 				GameManager.Instance.DelayFoulMessage();
 				StartCoroutine(PoolCoroutine());
@@ -686,7 +684,7 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 				rb.mass = 20f;
 				poolPosition = GameObject.Find("foul_bottom_left");
 				isPooled = true;
-				Anim.gameObject.GetComponent<Animator>().SetTrigger("Hide");
+				Anim.SetTrigger("Hide");
 				GameManager.Instance.foulScreen.SetActive(true);
 				GameManager.Instance.DelayFoulMessage();
 				StartCoroutine(PoolCoroutine());
@@ -699,7 +697,7 @@ public class Striker : MonoBehaviour, IDragHandler, IEndDragHandler, IOnEventCal
 				rb.mass = 20f;
 				poolPosition = GameObject.Find("foul_bottom_right");
 				isPooled = true;
-				Anim.gameObject.GetComponent<Animator>().SetTrigger("Hide");
+				Anim.SetTrigger("Hide");
 				GameManager.Instance.foulScreen.SetActive(true);
 				GameManager.Instance.DelayFoulMessage();
 				StartCoroutine(PoolCoroutine());

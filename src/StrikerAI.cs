@@ -48,9 +48,9 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
     private AudioSource audioData;
     public GameObject boardBarStrikerAI;
     private float value_Y = 0;
-    private bool check1 = false;
-    private bool check2 = false;
-    private bool check3 = false;
+    private bool sweepXReturning = false;
+    private bool sweepYDescending = false;
+    private bool sweepYReturning = false;
     public GameObject dot1;
     public GameObject dot10;
     private Ray ray;
@@ -59,7 +59,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
     public LineRenderer lineRenderer2;
     public LineRenderer lineRenderer3;
     private int RandomPosX;
-    private float delta = 0;
+    private float slideX = 0;
     private bool AIstrikerStoped;
     private Vector2 line_InitialSizeDelta;
 
@@ -161,7 +161,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
 
             if (DataManager.Instance.SoundPermission)
             {
-                AMI.GameplayAudio[2].Play();
+                AMI.GameplayAudio[(int)GameplayAudioList.FoulSoundEffect].Play();
             }
             print("Black POS =" + initialPosition.y);
             rectTransform.anchoredPosition = new Vector2(initialPosition.x, -377);
@@ -174,7 +174,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
         {
             if (DataManager.Instance.SoundPermission)
             {
-                AMI.GameplayAudio[2].Play();
+                AMI.GameplayAudio[(int)GameplayAudioList.FoulSoundEffect].Play();
             }
             
             rectTransform.anchoredPosition = new Vector2(initialPosition.x, 317);
@@ -213,41 +213,41 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 
                 // value_X climbs from -200 in steps of 2. Exact equality with 190 works because
                 // every step is a whole even number. After that it falls back toward -200.
-                if (value_X < 200 && check1==false)
+                if (value_X < 200 && sweepXReturning==false)
                 {
                     value_X += 2f;
                     if (value_X == 190)
                     {
-                        check1 = true;
+                        sweepXReturning = true;
                     }
                 }
 
-                if (value_X > -200 && check1)
+                if (value_X > -200 && sweepXReturning)
                 {
                     value_X -= 2f;
                 }
 
                 // value_Y goes 0 up to 190, then down to -190, then back up to 0, in steps of 2.
                 // Together with value_X this traces the sweep of aim directions.
-                if (value_Y < 200 && check2==false)
+                if (value_Y < 200 && sweepYDescending==false)
                 {
                     value_Y += 2;
                     if (value_Y == 190)
                     {
-                        check2 = true;
+                        sweepYDescending = true;
                     }
                 }
 
-                if (value_Y > -200 && check2 && check3==false)
+                if (value_Y > -200 && sweepYDescending && sweepYReturning==false)
                 {
                     value_Y -= 2;
                     if (value_Y <= -190)
                     {
-                        check3 = true;
+                        sweepYReturning = true;
                     }
                 }
 
-                if (value_Y < 0 && check3 )
+                if (value_Y < 0 && sweepYReturning )
                 {
                     value_Y += 2;
                 }
@@ -265,7 +265,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                         break;
                     }                    
                 }
-                if (check1 && value_X <= -200)
+                if (sweepXReturning && value_X <= -200)
                 {
                     Invoke("AIMove", 1f);
                     break;
@@ -287,7 +287,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
         isDrag = true;
         if (!isReleased)
         {
-            pullCoordinates = -new Vector2(position.x,position.y);
+            pullCoordinates = -position;
             pullCoordinates = Vector2.ClampMagnitude(pullCoordinates, 200);
 
             // Arrow sits at 1.2x the pull and the line's centre at 0.7x. For a pull of (100, 0),
@@ -305,8 +305,8 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
             }
 
             powerCircle.sizeDelta = new Vector2(pullCoordinates.magnitude * 2.5f, pullCoordinates.magnitude * 2.5f);
-            arrow.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / 3.1415927f + zRotation);
-            line.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / 3.1415927f + zRotation);
+            arrow.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / Mathf.PI + zRotation);
+            line.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / Mathf.PI + zRotation);
 
             if (pullCoordinates.magnitude >= StrikerCancelLimitation)
             {
@@ -346,7 +346,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
         if (DataManager.Instance.SoundPermission)
         {
             if(pullCoordinates.magnitude >= StrikerCancelLimitation)
-            AMI.GameplayAudio[3].Play();
+            AMI.GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].Play();
         }
 
         if (pullCoordinates.magnitude < StrikerCancelLimitation)
@@ -383,7 +383,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
     {
         RandomPosX = Random.Range(-275, 275);
         print("RandomPosX = "+RandomPosX);
-        delta = 0;
+        slideX = 0;
         StartCoroutine(MoveAIradomPos());
     }
 
@@ -400,8 +400,8 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
           
             if (RandomPosX < 0)
             {
-                delta -= 3;
-                if (delta <= RandomPosX && StrikerEffectControllerAI.isPlaceable)
+                slideX -= 3;
+                if (slideX <= RandomPosX && StrikerEffectControllerAI.isPlaceable)
                 {
                     AMI.GameplayAudio[1].Play();
                     AIstrikerStoped = true;
@@ -409,14 +409,14 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 }
                 else
                 {
-                    GetComponent<RectTransform>().anchoredPosition = new Vector2(delta, 317);
+                    GetComponent<RectTransform>().anchoredPosition = new Vector2(slideX, 317);
                 }
             }
             if(RandomPosX > 0)
             {
-                delta += 3;
+                slideX += 3;
                
-                if (delta > RandomPosX && StrikerEffectControllerAI.isPlaceable)
+                if (slideX > RandomPosX && StrikerEffectControllerAI.isPlaceable)
                 {
                     AMI.GameplayAudio[1].Play();
                     AIstrikerStoped = true;
@@ -424,7 +424,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 }
                 else
                 {
-                    GetComponent<RectTransform>().anchoredPosition = new Vector2(delta, 317);
+                    GetComponent<RectTransform>().anchoredPosition = new Vector2(slideX, 317);
                 }                
             }
             if (RandomPosX == 0)
@@ -443,9 +443,9 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
     {
         value_X = -200;
         value_Y = 0;
-        check1 = false;
-        check2 = false;
-        check3 = false;
+        sweepXReturning = false;
+        sweepYDescending = false;
+        sweepYReturning = false;
         AIstrikerStoped = false;
         pullCoordinates = new Vector2(0, 0);
         effect.SetActive(true);
@@ -504,10 +504,10 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 rb.drag = rb.drag + 0.08f;
                 if (DataManager.Instance.SoundPermission)
                 {
-                    AMI.GameplayAudio[3].volume -= 0.01f;
+                    AMI.GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].volume -= 0.01f;
 
-                    if (AMI.GameplayAudio[3].volume < 0)
-                        AMI.GameplayAudio[3].Stop();
+                    if (AMI.GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].volume < 0)
+                        AMI.GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].Stop();
                 }
                 
             }
@@ -536,7 +536,6 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 pArea = rectTransform;
             }
 
-            Vector2 uiOffset = Vector2.Scale((rectTransform.anchorMax + rectTransform.anchorMin) * 0.5f, new Vector2(Screen.width, Screen.height));
             Vector2 uiScale = new Vector2(pArea.rect.width / Screen.width, pArea.rect.height / Screen.height);
             Vector2 position = new Vector2(eventData.position.x * uiScale.x - pArea.rect.width / 2, (eventData.position.y * uiScale.y - pArea.rect.height / 2));
            
@@ -558,8 +557,8 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
             }
 
             powerCircle.sizeDelta = new Vector2(pullCoordinates.magnitude * 2.5f, pullCoordinates.magnitude * 2.5f);
-            arrow.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / 3.1415927f + zRotation);
-            line.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / 3.1415927f + zRotation);
+            arrow.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / Mathf.PI + zRotation);
+            line.GetComponent<RectTransform>().eulerAngles = new Vector3(0, 0, Mathf.Atan((pullCoordinates.y / pullCoordinates.magnitude) / (pullCoordinates.x / pullCoordinates.magnitude)) * 180 / Mathf.PI + zRotation);
 
             if (pullCoordinates.magnitude >= StrikerCancelLimitation)
             {
@@ -595,7 +594,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
         if (DataManager.Instance.SoundPermission)
         {
             if (pullCoordinates.magnitude >= StrikerCancelLimitation)
-                AMI.GameplayAudio[3].Play();
+                AMI.GameplayAudio[(int)GameplayAudioList.RedPuckStrikeSoundEffect].Play();
         }
         isDrag = false;
         powerCircle.gameObject.SetActive(false);
@@ -646,7 +645,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
 
             if (DataManager.Instance.SoundPermission)
             {
-                AMI.GameplayAudio[5].Play();
+                AMI.GameplayAudio[(int)GameplayAudioList.PuckCoilisionSoundEffect].Play();
             }
         }
         if (collision.gameObject.tag == "wall")
@@ -654,7 +653,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
             if (DataManager.Instance.SoundPermission)
             {
                 print("WallCheck!!!");
-                AMI.GameplayAudio[6].Play();
+                AMI.GameplayAudio[(int)GameplayAudioList.WallCoilisionSoundEffect].Play();
             }
         }
 
@@ -684,7 +683,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 isFallPool = true;
                 poolPosition = GameObject.Find("pool_left_position");
                 isPooled = true;
-                Anim.GetComponent<Animator>().SetTrigger("Hide");
+                Anim.SetTrigger("Hide");
                 StartCoroutine(PoolCoroutine());
                 break;
             case ("pool_right"):
@@ -695,7 +694,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 isFallPool = true;
                 poolPosition = GameObject.Find("pool_right_position");
                 isPooled = true;
-                Anim.GetComponent<Animator>().SetTrigger("Hide");
+                Anim.SetTrigger("Hide");
                 StartCoroutine(PoolCoroutine());
                 break;
             case ("pool_bottom_left"):
@@ -706,7 +705,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 isFallPool = true;
                 poolPosition = GameObject.Find("pool_bottom_left_position");
                 isPooled = true;
-                Anim.GetComponent<Animator>().SetTrigger("Hide");
+                Anim.SetTrigger("Hide");
                 StartCoroutine(PoolCoroutine());
                 break;
             case ("pool_bottom_right"):
@@ -717,7 +716,7 @@ public class StrikerAI : MonoBehaviour, IDragHandler,IEndDragHandler
                 isFallPool = true;
                 poolPosition = GameObject.Find("pool_bottom_right_position");
                 isPooled = true;
-                Anim.GetComponent<Animator>().SetTrigger("Hide");
+                Anim.SetTrigger("Hide");
                 StartCoroutine(PoolCoroutine());
                 break;
         }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public class TotalCoinEffect : MonoBehaviour {
 
-    bool check;
+    bool fadeInPending;
     Color color;
     public LobbyScreenController LS;
 
@@ -15,14 +15,14 @@ public class TotalCoinEffect : MonoBehaviour {
         {
             transform.GetComponent<Image>().color = new Color32(255, 255, 255, 0);
             color = transform.GetComponent<Image>().color;
-            check = true;
+            fadeInPending = true;
             Invoke("BrightColor", 1.5f);
         }
         else if (DataManager.Instance.GameOver == true && LS.receive_RematchClickedAgain == true)
         {
             transform.GetComponent<Image>().color = new Color32(255, 255, 255, 0);
             color = transform.GetComponent<Image>().color;
-            check = true;
+            fadeInPending = true;
             Invoke("BrightColor", 1.5f);
         }
         else if(DataManager.Instance.GameOver == true)
@@ -42,7 +42,7 @@ public class TotalCoinEffect : MonoBehaviour {
     {
         if (DataManager.Instance.GameOver == false)
         {
-            if (check == true)
+            if (fadeInPending == true)
             {
                 while (true)
                 {
@@ -50,7 +50,7 @@ public class TotalCoinEffect : MonoBehaviour {
                     transform.GetComponent<Image>().color = color;
                     if (transform.GetComponent<Image>().color.a >= 1)
                     {
-                        check = false;
+                        fadeInPending = false;
                         break;
                     }
                     yield return new WaitForSeconds(0.25f);
@@ -59,7 +59,7 @@ public class TotalCoinEffect : MonoBehaviour {
         }
         else if (DataManager.Instance.GameOver == true && LS.receive_RematchClickedAgain == true)
         {
-            if (check == true)
+            if (fadeInPending == true)
             {
                 while (true)
                 {
@@ -67,7 +67,7 @@ public class TotalCoinEffect : MonoBehaviour {
                     transform.GetComponent<Image>().color = color;
                     if (transform.GetComponent<Image>().color.a >= 1)
                     {
-                        check = false;
+                        fadeInPending = false;
                         break;
                     }
                     yield return new WaitForSeconds(0.25f);

@@ -8,19 +8,19 @@ public class TotalCoinsCounter : MonoBehaviour
     float count;
     public Text CoinText;
     public LobbyScreenController LS;
-    bool check;
+    bool isCounting;
 
     private void OnEnable()
     {
         if(DataManager.Instance.GameOver == false)
         {
             count = 0;
-            check = true;
+            isCounting = true;
         }
         else if(DataManager.Instance.GameOver == true && LS.receive_RematchClickedAgain == true)
         {
             count = 0;
-            check = true;
+            isCounting = true;
         }
         else
         {
@@ -37,7 +37,7 @@ public class TotalCoinsCounter : MonoBehaviour
     {
         if (DataManager.Instance.GameOver == false || (DataManager.Instance.GameOver == true && LS.receive_RematchClickedAgain == true))
         {
-            if(check == true)
+            if(isCounting == true)
             {
                 while (true)
                 {
@@ -68,7 +68,7 @@ public class TotalCoinsCounter : MonoBehaviour
                     if (count >= DataManager.Instance.WinningCoins)
                     {
                         print("check");
-                        check = false;
+                        isCounting = false;
                         break;
                     }
 

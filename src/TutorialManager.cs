@@ -13,7 +13,7 @@ public class TutorialManager : MonoBehaviour
 
     private void Start()
     {
-                ((MonoBehaviour)this).StartCoroutine(PowerCircle());
+        StartCoroutine(PowerCircle());
     }
 
     private IEnumerator PowerCircle()
@@ -34,8 +34,8 @@ public class TutorialManager : MonoBehaviour
             }
             count++;
             scale += 0.1f;
-            ((Transform)((Component)((Component)this).gameObject.transform).GetComponent<RectTransform>()).localScale = new Vector3(scale, scale, 1f);
-            yield return (object)new WaitForSeconds(0.1f);
+            gameObject.transform.GetComponent<RectTransform>().localScale = new Vector3(scale, scale, 1f);
+            yield return new WaitForSeconds(0.1f);
         }
     }
 }

@@ -17,19 +17,19 @@ public class Waitting_Rotate : MonoBehaviour {
     }
 	float Count=3;
 
-	int var;
+	int angle;
     IEnumerator WaitAndRotate()
     {
         while (true)
         {
             Count -= 0.001f;
-            var -= 5;
+            angle -= 5;
             if (Count < 0)
             {
                 Count = 10;
                 break;
             }
-            transform.rotation = Quaternion.Euler(0, 0, var);
+            transform.rotation = Quaternion.Euler(0, 0, angle);
             yield return new WaitForSeconds(0.01f);
 
         }
