@@ -32,8 +32,7 @@ public class LoginManager : MonoBehaviour {
 
     public void OnLoginResult(SocketIOEvent evt)
     {
-        Dictionary<string, string> res = new Dictionary<string, string>();
-        res = evt.data.ToDictionary();
+        Dictionary<string, string> res = evt.data.ToDictionary();
         
         print("LoginSuccess === " + int.Parse(res["states"]));
 
@@ -54,9 +53,9 @@ public class LoginManager : MonoBehaviour {
                 data.Add("logincheck", "1");
                 data.Add("phone", res["phone"]);
                 data.Add("TAG", "LOGIN_CHECK");
-                JSONObject res_ = new JSONObject(data);
+                JSONObject request = new JSONObject(data);
 
-                APIManager.getInstance.startRequest(res_, null);
+                APIManager.getInstance.startRequest(request, null);
                 print("You are send loginCheck socket.");
 
                 int blockinfo = int.Parse(res["blockinfo"]);
@@ -179,13 +178,13 @@ public class LoginManager : MonoBehaviour {
 
     void serverDetail(SimpleJSON.JSONNode res)
     {
-        SimpleJSON.JSONNode _Res = (SimpleJSON.JSONNode)res["data"];
+        SimpleJSON.JSONNode result = res["data"];
 
-        print("LoginSuccess === " + int.Parse(_Res["states"]));
+        print("LoginSuccess === " + int.Parse(result["states"]));
 
-        if (int.Parse(_Res["states"]) == 1)
+        if (int.Parse(result["states"]) == 1)
         {
-            if (int.Parse(_Res["logincheck"]) == 1)
+            if (int.Parse(result["logincheck"]) == 1)
             {
 
                 print("You are logined already.");
@@ -198,20 +197,20 @@ public class LoginManager : MonoBehaviour {
             {
                 Dictionary<string, string> data = new Dictionary<string, string>();
                 data.Add("logincheck", "1");
-                data.Add("phone", _Res["phone"]);
+                data.Add("phone", result["phone"]);
                 data.Add("TAG", "LOGIN_CHECK");
-                JSONObject res_ = new JSONObject(data);
-                APIManager.getInstance.startRequest(res_, new APIManager.RequestData(serverUpdate));
+                JSONObject request = new JSONObject(data);
+                APIManager.getInstance.startRequest(request, new APIManager.RequestData(serverUpdate));
                 print("You are send loginCheck socket.");
 
-                int blockinfo = int.Parse(_Res["blockinfo"]);
+                int blockinfo = int.Parse(result["blockinfo"]);
                 if (blockinfo == 1)
                 {
-                    DataManager.Instance.UserID = _Res["id"];
-                    DataManager.Instance.UserName = _Res["nickname"];
-                    DataManager.Instance.myEmail = _Res["email"];
-                    DataManager.Instance.PhoneNumber = _Res["phone"];
-                    DataManager.Instance.myAvatarUrl = _Res["avatar"];
+                    DataManager.Instance.UserID = result["id"];
+                    DataManager.Instance.UserName = result["nickname"];
+                    DataManager.Instance.myEmail = result["email"];
+                    DataManager.Instance.PhoneNumber = result["phone"];
+                    DataManager.Instance.myAvatarUrl = result["avatar"];
 
                     PlayerPrefs.DeleteKey("password");
                     PlayerPrefs.SetString("nickname", DataManager.Instance.UserName);
@@ -225,10 +224,10 @@ public class LoginManager : MonoBehaviour {
 
                     print("POINT --- 5 : " + PlayerPrefs.GetString("LoggedType"));
 
-                    if (_Res["fb_check"] == "1")
+                    if (result["fb_check"] == "1")
                     {
                         DataManager.Instance.FBlogin = true;
-                        DataManager.Instance.UserName = _Res["fb_name"];
+                        DataManager.Instance.UserName = result["fb_name"];
                     }
                     else
                     {
@@ -247,14 +246,14 @@ public class LoginManager : MonoBehaviour {
                 }
             }
         }
-        else if (int.Parse(_Res["states"]) == 3)
+        else if (int.Parse(result["states"]) == 3)
         {
             InvalidPhone.SetActive(true);
             Phone.text = "";
         }
         else
         {
-            print("Success === " + int.Parse(_Res["states"]));
+            print("Success === " + int.Parse(result["states"]));
             invalidInput.SetActive(true);
             Password.text = "";
         }

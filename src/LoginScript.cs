@@ -154,7 +154,6 @@ public class LoginScript : MonoBehaviour
 
     void moveToLobby(SimpleJSON.JSONNode data)
     {
-        string UID = (string)data["id"];
         // The token is kept for RefreshGameServer after the code is verified.
         token = (string)data["token"] ?? "";
         attemptToLogin = true;

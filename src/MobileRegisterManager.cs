@@ -98,10 +98,7 @@ public class MobileRegisterManager : MonoBehaviour {
 
             try {
                 string status = node["status"];
-                string message = node["message"];
                 if (status.Equals("OK")) {
-                    var data = node["data"];
-                    var data1 = data[0];
                     // A refresh reloads CurrentUser so the new mobile replaces the placeholder.
                     LudoGameManager.getInstance.RefreshGameServer();
                     Close();
@@ -113,7 +110,7 @@ public class MobileRegisterManager : MonoBehaviour {
 
 
             }
-            catch (Exception e1) {
+            catch (Exception) {
                 loading.SetActive(false);
             }
 
@@ -129,7 +126,7 @@ public class MobileRegisterManager : MonoBehaviour {
                 WWWForm form = new WWWForm();
                 form.AddField("TAG", "MOBILE_UPLOAD");
                 form.AddField("mobile", MobileNumber.text);
-                form.AddField("user_id", LudoGameManager.getInstance.CurrentUser.ID.ToString()??"");
+                form.AddField("user_id", LudoGameManager.getInstance.CurrentUser.ID.ToString());
                 APIManager.getInstance.startRequest(form, getData);
             }
         }
@@ -147,7 +144,6 @@ public class MobileRegisterManager : MonoBehaviour {
             try
             {
                 string status = node["status"];
-                string message = node["message"];
                 // "NOT_OK" from MOBILE_EXIST means the number is free to use, so this branch sends
                 // the OTP; any other status shows the server message.
                 if (status.Equals("NOT_OK"))
@@ -168,7 +164,7 @@ public class MobileRegisterManager : MonoBehaviour {
 
 
             }
-            catch (Exception e1)
+            catch (Exception)
             {
                 loading.SetActive(false);
             }
@@ -182,7 +178,7 @@ public class MobileRegisterManager : MonoBehaviour {
         WWWForm form = new WWWForm();
         form.AddField("TAG", "MOBILE_EXIST");
         form.AddField("mobile", MobileNumber.text);
-        form.AddField("user_id", LudoGameManager.getInstance.CurrentUser.ID.ToString()??"");
+        form.AddField("user_id", LudoGameManager.getInstance.CurrentUser.ID.ToString());
         APIManager.getInstance.startRequest(form, getResponse);
     }
     void Update()

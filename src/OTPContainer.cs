@@ -79,7 +79,7 @@ public class OTPContainer : MonoBehaviour
         form.AddField("description", description);
         form.AddField("paytm", xtraa);
         form.AddField("data", data);
-        APIManager.getInstance.startRequest(form, sendOTP);
+        APIManager.getInstance.startRequest(form, saveOtpRecord);
         // Cancel before restarting so repeated resends never stack timers.
         CancelInvoke("UpdateTimer");
         time = 30;
@@ -87,11 +87,10 @@ public class OTPContainer : MonoBehaviour
         this.InvokeRepeating("UpdateTimer",0f,1f);
     }
 
-    void sendOTP(JSONNode node) {
+    void saveOtpRecord(JSONNode node) {
         if (node != null && ((string)node["status"]).Equals("OK"))
         {
-            var data = node["data"];
-            otpRecordID = data[0];
+            otpRecordID = node["data"][0];
         }
     }
 

@@ -401,17 +401,17 @@ public class RegisterManager : MonoBehaviour
 
     public string sendSMS()
     {
-        int encodedMessage;
+        int otpCode;
         using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create())
         {
             byte[] randomBytes = new byte[4];
             rng.GetBytes(randomBytes);
-            encodedMessage = 100000 + (int)(System.BitConverter.ToUInt32(randomBytes, 0) % 899999u);
+            otpCode = 100000 + (int)(System.BitConverter.ToUInt32(randomBytes, 0) % 899999u);
         }
 
         try
         {
-            var encodedMessage2 = WebSocketSharp.Net.HttpUtility.UrlEncode("Your Carrom League OTPCode is " + encodedMessage);
+            var encodedMessage = WebSocketSharp.Net.HttpUtility.UrlEncode("Your Carrom League OTPCode is " + otpCode);
             print("myphonenumber = " + DataManager.Instance.PhoneNumber);
             using (var webClient = new WebClient())
             {
@@ -419,12 +419,12 @@ public class RegisterManager : MonoBehaviour
                 values.Add("apikey", "YOUR_TEXTLOCAL_API_KEY");
                 values.Add("numbers", DataManager.Instance.PhoneNumber);
 
-                values.Add("message", encodedMessage2);
+                values.Add("message", encodedMessage);
 
                 values.Add("sender", "CRMLGE");
 
                 var response = webClient.UploadValues(SmsURL, values);
-                DataManager.Instance.otpCode = encodedMessage.ToString();
+                DataManager.Instance.otpCode = otpCode.ToString();
                 return Encoding.UTF8.GetString(response);
             }
         }
