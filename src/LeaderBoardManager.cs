@@ -108,8 +108,7 @@ public class LeaderBoardManager : MonoBehaviour
             else
             {
                 dailyScroll.transform.GetChild(i).gameObject.SetActive(true);
-                Dictionary<string, string> dateListInfo = new Dictionary<string, string>();
-                dateListInfo = dateData[i].ToDictionary();
+                Dictionary<string, string> dateListInfo = dateData[i].ToDictionary();
                 if (dateListInfo["avatar"].Contains("http://"))
                 {
                     StartCoroutine(LoadAvatarFromUrl(dateListInfo["avatar"],i,1));
@@ -141,8 +140,7 @@ public class LeaderBoardManager : MonoBehaviour
             else
             {
                 weeklyScroll.transform.GetChild(i).gameObject.SetActive(true);
-                Dictionary<string, string> weekListInfo = new Dictionary<string, string>();
-                weekListInfo = weekData[i].ToDictionary();
+                Dictionary<string, string> weekListInfo = weekData[i].ToDictionary();
 
                 if (weekListInfo["avatar"].Contains("http://"))
                 {
@@ -180,8 +178,7 @@ public class LeaderBoardManager : MonoBehaviour
             else
             {
                 monthlyScroll.transform.GetChild(i).gameObject.SetActive(true);
-                Dictionary<string, string> monthListInfo = new Dictionary<string, string>();
-                monthListInfo = monthData[i].ToDictionary();
+                Dictionary<string, string> monthListInfo = monthData[i].ToDictionary();
 
                 if (monthListInfo["avatar"].Contains("http://"))
                 {
@@ -228,23 +225,23 @@ public class LeaderBoardManager : MonoBehaviour
     IEnumerator LoadAvatarFromUrl(string paramURL,int index,int dateCheck)
     {
         Debug.Log("URL --- " + paramURL);
-        WWW url = new WWW(paramURL);
+        WWW www = new WWW(paramURL);
 
-        Texture2D textFb2 = new Texture2D(128, 128, TextureFormat.DXT1, false);
-        yield return url;
+        Texture2D avatarTexture = new Texture2D(128, 128, TextureFormat.DXT1, false);
+        yield return www;
         if (dateCheck == 1)
         {
             // index must be within the length of the leaderBoardAvatar arrays and the scroll's
             // child count, or this throws.
             Destroy(DataManager.Instance.leaderBoardAvatar1[index]);
-            DataManager.Instance.leaderBoardAvatar1[index] = textFb2;
+            DataManager.Instance.leaderBoardAvatar1[index] = avatarTexture;
             dailyScroll.transform.GetChild(index).Find("Avatar").GetComponent<RawImage>().texture = DataManager.Instance.leaderBoardAvatar1[index];
         }
 
         if (dateCheck == 2)
         {
             Destroy(DataManager.Instance.leaderBoardAvatar2[index]);
-            DataManager.Instance.leaderBoardAvatar2[index] = textFb2;
+            DataManager.Instance.leaderBoardAvatar2[index] = avatarTexture;
             weeklyScroll.transform.GetChild(index).Find("Avatar").GetComponent<RawImage>().texture = DataManager.Instance.leaderBoardAvatar2[index];
             if (index == 0 || index == 1 || index == 2)
             {
@@ -256,7 +253,7 @@ public class LeaderBoardManager : MonoBehaviour
         if (dateCheck == 3)
         {
             Destroy(DataManager.Instance.leaderBoardAvatar3[index]);
-            DataManager.Instance.leaderBoardAvatar3[index] = textFb2;
+            DataManager.Instance.leaderBoardAvatar3[index] = avatarTexture;
             monthlyScroll.transform.GetChild(index).Find("Avatar").GetComponent<RawImage>().texture = DataManager.Instance.leaderBoardAvatar3[index];
             if (index == 0 || index == 1 || index == 2)
             {
@@ -264,8 +261,8 @@ public class LeaderBoardManager : MonoBehaviour
             }
         }
 
-        url.LoadImageIntoTexture(textFb2);
-        url.Dispose();
+        www.LoadImageIntoTexture(avatarTexture);
+        www.Dispose();
     }
 
     public void OnClickLeaderBoardButton()

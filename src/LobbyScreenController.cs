@@ -40,7 +40,7 @@ public class LobbyScreenController :  MonoBehaviourPunCallbacks, IOnEventCallbac
     private void Awake()
     {
         //******** SocketIO Initialize ********
-        socketIO = GameObject.Find("SocketIO").gameObject.GetComponent<SocketIOComponent>();
+        socketIO = GameObject.Find("SocketIO").GetComponent<SocketIOComponent>();
 
         myAvatar.texture = DataManager.Instance.MyAvatar;
         soundCheck = oppDataSendCheck = roomIDSendCheck = false;
@@ -545,13 +545,13 @@ public class LobbyScreenController :  MonoBehaviourPunCallbacks, IOnEventCallbac
 
     IEnumerator LoadFromUrl()
     {       
-        var url = new WWW(DataManager.Instance.oppAvatarUrl);
-        Texture2D textFb2 = new Texture2D(128, 128, TextureFormat.DXT1, false);
-        yield return url;
+        var www = new WWW(DataManager.Instance.oppAvatarUrl);
+        Texture2D avatarTexture = new Texture2D(128, 128, TextureFormat.DXT1, false);
+        yield return www;
 
-        DataManager.Instance.OpponentAvatar = textFb2;
-        url.LoadImageIntoTexture(textFb2);
-        url.Dispose();
+        DataManager.Instance.OpponentAvatar = avatarTexture;
+        www.LoadImageIntoTexture(avatarTexture);
+        www.Dispose();
         Avatar_2.GetComponent<RawImage>().texture = DataManager.Instance.OpponentAvatar;
     }
     public void onClickRematchButton()

@@ -85,7 +85,7 @@ public class LobiScript : MonoBehaviour
             }
         }
     }
-    IEnumerator ShowPopup()
+    IEnumerator LoadPaymentPage()
     {        
         // Waits one second before loading the payment scene.
         yield return new WaitForSeconds(1);

@@ -41,14 +41,14 @@ public class OnlineUserList : MonoBehaviour
     public GameObject OnlineBtn;
     public void ClosePanel()
     {
-        OnlineBtn.gameObject.SetActive(true);
-        Panel.gameObject.SetActive(false);
+        OnlineBtn.SetActive(true);
+        Panel.SetActive(false);
     }
     public void show()
     {
         APIManager.getInstance.VisitPage(7, "Online User");
-        OnlineBtn.gameObject.SetActive(false);
-        Panel.gameObject.SetActive(true);
+        OnlineBtn.SetActive(false);
+        Panel.SetActive(true);
         getList();
     }
     /// <summary>
@@ -96,13 +96,13 @@ public class OnlineUserList : MonoBehaviour
                         {
 
 
-                            GameObject temp = Instantiate(gameCell);
+                            GameObject cell = Instantiate(gameCell);
                             // Rescale and recenter after parenting so the layout group on the
                             // container places the cell at unit size.
-                            temp.transform.SetParent(container.transform);
-                            temp.transform.localScale = new Vector3(1f, 1f, 1f);
-                            temp.transform.localPosition = new Vector3(0f, 0f, 0f);
-                            temp.GetComponent<OnlineUserCell>().init(data[i]);
+                            cell.transform.SetParent(container.transform);
+                            cell.transform.localScale = new Vector3(1f, 1f, 1f);
+                            cell.transform.localPosition = new Vector3(0f, 0f, 0f);
+                            cell.GetComponent<OnlineUserCell>().init(data[i]);
 
                         }
                     }

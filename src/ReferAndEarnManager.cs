@@ -16,24 +16,24 @@ public class ReferAndEarnManager : MonoBehaviour
         this.transform.parent.gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, Screen.height * 1080 / Screen.width);
     }
     string subject = "SubText";
-    string str = "";
+    string shareText = "";
 
     public void OnClickRefer()
     {
-        str = "Hi 😃 ! Let's play CarromLeague game. Visit http://boardgame.example and download the App. For every friend sign up with your refer code, you both will get 10 Bonus Coins, Your referral code is  " + DataManager.Instance.myReferCode;
+        shareText = "Hi 😃 ! Let's play CarromLeague game. Visit http://boardgame.example and download the App. For every friend sign up with your refer code, you both will get 10 Bonus Coins, Your referral code is  " + DataManager.Instance.myReferCode;
         StartCoroutine(ShareAndroidText());
     }
 
     private IEnumerator ShareAndroidText()
     {
-        // The intent is built after the end of the frame, so str is already set by OnClickRefer.
+        // The intent is built after the end of the frame, so shareText is already set by OnClickRefer.
         yield return new WaitForEndOfFrame();
         AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
         AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent");
         intentObject.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
         intentObject.Call<AndroidJavaObject>("setType", "text/plain");
         intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), subject);
-        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), str);
+        intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), shareText);
         AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
         // createChooser makes the system show an app picker titled "Share Via" every time, instead

@@ -15,7 +15,7 @@ public class ReportManager : MonoBehaviour
     public SocketIOComponent socketIO;
     void Awake()
     {
-        socketIO = GameObject.Find("SocketIO").gameObject.GetComponent<SocketIOComponent>();
+        socketIO = GameObject.Find("SocketIO").GetComponent<SocketIOComponent>();
     }
     
     /// <summary>

@@ -42,8 +42,8 @@ public class SendMessages : MonoBehaviour
             data.Add("status","0");
             data.Add("TAG", "SEND_MESSAGES");
 
-            JSONObject datas = new JSONObject(data);
-            APIManager.getInstance.startRequest(datas, null);
+            JSONObject request = new JSONObject(data);
+            APIManager.getInstance.startRequest(request, null);
         }
     }
 

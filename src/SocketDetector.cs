@@ -14,7 +14,7 @@ public class SocketDetector : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        socketIO = GameObject.Find("SocketIO").gameObject.GetComponent<SocketIOComponent>();
+        socketIO = GameObject.Find("SocketIO").GetComponent<SocketIOComponent>();
     }
 
     public LobbyScreenController lobbyScreenController;

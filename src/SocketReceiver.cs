@@ -110,8 +110,7 @@ public class SocketReceiver : MonoBehaviour
 
             // The accepting side creates the room ID, a number from 12345 to 54320, and sends it
             // to the challenger so both sides join the same room.
-            int i = UnityEngine.Random.Range(12345, 54321);             
-            DataManager.Instance.GameRoomID = i.ToString();
+            DataManager.Instance.GameRoomID = UnityEngine.Random.Range(12345, 54321).ToString();
 
             Dictionary<string, string> senderData = new Dictionary<string, string>();             
             senderData.Add("roomID", DataManager.Instance.GameRoomID);           

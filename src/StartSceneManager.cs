@@ -16,7 +16,7 @@ using UnityEngine.UI;
 public class StartSceneManager : MonoBehaviourPunCallbacks
 {
     private List<DateTime> DateList = new List<DateTime>();
-    private Dictionary<DateTime, string> TempList = new Dictionary<DateTime, string>();
+    private Dictionary<DateTime, string> MessageByDate = new Dictionary<DateTime, string>();
     public SocketIOComponent socketIO;
     public Text coins;
     public Text EquipMyCoins;
@@ -225,13 +225,13 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
 
     IEnumerator LoadAvatarFromUrl()
     {
-        WWW url = new WWW(DataManager.Instance.myAvatarUrl);
-        Texture2D textFb2 = new Texture2D(128, 128, TextureFormat.DXT1, false);
+        WWW www = new WWW(DataManager.Instance.myAvatarUrl);
+        Texture2D avatarTexture = new Texture2D(128, 128, TextureFormat.DXT1, false);
 
-        yield return url;
-        DataManager.Instance.MyAvatar = textFb2;
-        url.LoadImageIntoTexture(textFb2);
-        url.Dispose();
+        yield return www;
+        DataManager.Instance.MyAvatar = avatarTexture;
+        www.LoadImageIntoTexture(avatarTexture);
+        www.Dispose();
         ProfileBtnImg.texture = DataManager.Instance.MyAvatar;
     }
 
@@ -270,11 +270,11 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
 
     private void GetUpdatedUserInfo()
     {
-        LoginResult();
-        updateItemResult();
+        RequestUserInfo();
+        RequestItemInfo();
     }
 
-    private void LoginResult()
+    private void RequestUserInfo()
     {
         Dictionary<string, string> sendData = new Dictionary<string, string>();
         sendData.Add("id", DataManager.Instance.UserID);
@@ -283,7 +283,7 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
         JSONObject jsonData = new JSONObject(sendData);
         APIManager.getInstance.startRequest(jsonData, OnLoginResult);
     }
-    private void updateItemResult()
+    private void RequestItemInfo()
     {
         Dictionary<string, string> sendData = new Dictionary<string, string>();
         sendData.Add("id", DataManager.Instance.UserID);
@@ -317,15 +317,15 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
 
         for (int i = 0; i < jsonData.Count; i++)
         {
-            SimpleJSON.JSONNode evt = jsonData[i];
+            SimpleJSON.JSONNode entry = jsonData[i];
 
             GameObject cellObj = Instantiate(WithdrawalObj, WithdrawalTrs);
 
-            cellObj.transform.Find("title1").Find("text").GetComponent<Text>().text = (string)evt["orderID"];
-            DateTime tempDate = Convert.ToDateTime((string)evt["date"]);
+            cellObj.transform.Find("title1").Find("text").GetComponent<Text>().text = (string)entry["orderID"];
+            DateTime tempDate = Convert.ToDateTime((string)entry["date"]);
             cellObj.transform.Find("Date").GetComponent<Text>().text = tempDate.ToString("yyyy-MM-dd HH:mm:ss");
-            cellObj.transform.Find("Amount").GetComponent<Text>().text = (string)evt["amount"];
-            cellObj.transform.Find("Statue").Find("success").GetComponent<Text>().text = (string)evt["status"];
+            cellObj.transform.Find("Amount").GetComponent<Text>().text = (string)entry["amount"];
+            cellObj.transform.Find("Statue").Find("success").GetComponent<Text>().text = (string)entry["status"];
         }
     }
     public void OnDepositResult(SimpleJSON.JSONNode jsonData)
@@ -337,14 +337,14 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
 
         for (int i = 0; i < jsonData.Count; i++)
         {
-            SimpleJSON.JSONNode evt = jsonData[i];
+            SimpleJSON.JSONNode entry = jsonData[i];
 
             GameObject cellObj = Instantiate(DepositObj, DepositTrs);
 
-            cellObj.transform.Find("title1").Find("text").GetComponent<Text>().text = (string)evt["orderID"];
-            DateTime tempDate = Convert.ToDateTime((string)evt["depDate"]);
+            cellObj.transform.Find("title1").Find("text").GetComponent<Text>().text = (string)entry["orderID"];
+            DateTime tempDate = Convert.ToDateTime((string)entry["depDate"]);
             cellObj.transform.Find("Date").GetComponent<Text>().text = tempDate.ToString("yyyy-MM-dd HH:mm:ss");
-            cellObj.transform.Find("Amount").GetComponent<Text>().text = (string)evt["amount"];
+            cellObj.transform.Find("Amount").GetComponent<Text>().text = (string)entry["amount"];
         }
     }
 
@@ -354,23 +354,23 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
 
         for (int i = 0; i < data.Count; i++)
         {
-            SimpleJSON.JSONNode temp = data[i];
+            SimpleJSON.JSONNode row = data[i];
 
-            if (temp["messages"] != "")
+            if (row["messages"] != "")
             {
                 
 
                 GameObject cellObj = Instantiate(sentObj, parentTransform1);
 
-                cellObj.transform.Find("InputField").GetComponent<InputField>().text = (string)temp["messages"];
-                DateTime tempDate = Convert.ToDateTime((string)temp["createdate"]);
+                cellObj.transform.Find("InputField").GetComponent<InputField>().text = (string)row["messages"];
+                DateTime tempDate = Convert.ToDateTime((string)row["createdate"]);
                 cellObj.transform.Find("Date").GetComponent<Text>().text = tempDate.ToString("yyyy-MM-dd HH:mm:ss");
             }
-            if (temp["adminMessages"] != "Null")
+            if (row["adminMessages"] != "Null")
             {
-                DateTime date = Convert.ToDateTime((string)temp["createdate"]);
-                while (TempList.ContainsKey(date)) date = date.AddTicks(1);
-                TempList.Add(date, (string)temp["adminMessages"]);
+                DateTime date = Convert.ToDateTime((string)row["createdate"]);
+                while (MessageByDate.ContainsKey(date)) date = date.AddTicks(1);
+                MessageByDate.Add(date, (string)row["adminMessages"]);
                 DateList.Add(date);
                 checkPic.SetActive(true);
                 messageAnimation.GetComponent<Animation>().enabled = true;
@@ -383,12 +383,12 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
         SimpleJSON.JSONNode data = evt["data"];
         for(int i=0;i<data.Count;i++)
         {
-            SimpleJSON.JSONNode temp = data[i];
-            if(temp["adminMsg"] != "")
+            SimpleJSON.JSONNode row = data[i];
+            if(row["adminMsg"] != "")
             {
-                DateTime date = Convert.ToDateTime((string)temp["createdate"]);
-                while (TempList.ContainsKey(date)) date = date.AddTicks(1);
-                TempList.Add(date, (string)temp["adminMsg"]);
+                DateTime date = Convert.ToDateTime((string)row["createdate"]);
+                while (MessageByDate.ContainsKey(date)) date = date.AddTicks(1);
+                MessageByDate.Add(date, (string)row["adminMsg"]);
                 DateList.Add(date);
                 if (i == 0)
                 {
@@ -397,21 +397,21 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
                         print("firstCheck ---- ");
                         checkPic.SetActive(true);
                         messageAnimation.GetComponent<Animation>().enabled = true;
-                        PlayerPrefs.SetString("adminMessage", (string)temp["adminMsg"]);
+                        PlayerPrefs.SetString("adminMessage", (string)row["adminMsg"]);
                         print("First PlayerPrefs.AdminMessage ---  " + PlayerPrefs.GetString("adminMessage"));
-                        DataManager.Instance.adminMsg = (string)temp["adminMsg"];
+                        DataManager.Instance.adminMsg = (string)row["adminMsg"];
                         if(DataManager.Instance.NotifyPermission)
                         {
                             notification.ScheduleCustom();
                         }
                     }
-                    if (PlayerPrefs.GetString("adminMessage") != (string)temp["adminMsg"])
+                    if (PlayerPrefs.GetString("adminMessage") != (string)row["adminMsg"])
                     {
                         checkPic.SetActive(true);
                         messageAnimation.GetComponent<Animation>().enabled = true;
-                        PlayerPrefs.SetString("adminMessage", (string)temp["adminMsg"]);
+                        PlayerPrefs.SetString("adminMessage", (string)row["adminMsg"]);
                         print("PlayerPrefs.AdminMessage ---  " + PlayerPrefs.GetString("adminMessage"));
-                        DataManager.Instance.adminMsg = (string)temp["adminMsg"];
+                        DataManager.Instance.adminMsg = (string)row["adminMsg"];
                         print("ADMINMESSAGE CHECK ---- " + DataManager.Instance.adminMsg);
 
                         if (DataManager.Instance.NotifyPermission)
@@ -427,15 +427,15 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
 
         foreach (DateTime date in DateList)
         {
-            string tempValue = TempList[date].ToString();
+            string message = MessageByDate[date];
 
-            if(tempValue.Contains("\\r\\n"))
+            if(message.Contains("\\r\\n"))
             {
-                tempValue = tempValue.Replace("\\r\\n", "\r\n");
+                message = message.Replace("\\r\\n", "\r\n");
             }
             
             GameObject cellObj = Instantiate(receiveObj, parentTransform2);
-            cellObj.transform.Find("InputField").GetComponent<InputField>().text = tempValue;
+            cellObj.transform.Find("InputField").GetComponent<InputField>().text = message;
             cellObj.transform.Find("Date").GetComponent<Text>().text = date.ToString("yyyy-MM-dd HH:mm:ss");
         }
     }
@@ -543,11 +543,11 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
         SimpleJSON.JSONNode jsonData = evt["data"]["userdata"];
         for (int i = 0; i < jsonData.Count; i++)
         {
-            SimpleJSON.JSONNode temp = jsonData[i];
+            SimpleJSON.JSONNode user = jsonData[i];
 
             GameObject obj = Instantiate(onlineUserPrefab, challengTrs);
             
-            obj.GetComponent<online_user>().userPhone = (string)temp["phone"];
+            obj.GetComponent<online_user>().userPhone = (string)user["phone"];
             obj.transform.Find("PhoneNum").GetComponent<Text>().text = "XXXXXXXXXX";
         }
         if(challengTrs.childCount == 0)
@@ -562,12 +562,12 @@ public class StartSceneManager : MonoBehaviourPunCallbacks
     IEnumerator LoadAvatarFromUrl(string paramURL,int index)
     {
         Debug.Log("index --- " + index);
-        WWW url = new WWW(paramURL);
-        Texture2D textFb2 = new Texture2D(128, 128, TextureFormat.DXT1, false);
+        WWW www = new WWW(paramURL);
+        Texture2D avatarTexture = new Texture2D(128, 128, TextureFormat.DXT1, false);
 
-        yield return url;
-        DataManager.Instance.onlineUserAvatars[index] = textFb2;
+        yield return www;
+        DataManager.Instance.onlineUserAvatars[index] = avatarTexture;
         challengTrs.GetChild(index).Find("Avatar").GetComponent<RawImage>().texture = DataManager.Instance.onlineUserAvatars[index];
-        url.LoadImageIntoTexture(textFb2);
+        www.LoadImageIntoTexture(avatarTexture);
     }
 }

@@ -12,12 +12,12 @@ public class TransactionController : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        ((Component)this).gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, (float)(Screen.height * 1080 / Screen.width));
+        gameObject.GetComponent<RectTransform>().sizeDelta = new Vector2(1080f, (float)(Screen.height * 1080 / Screen.width));
     }
 
     public void onClick_close()
     {
-        ((Component)this).gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 
     public void onClick_purchase()

@@ -71,14 +71,14 @@ public class WhatsAppScript : MonoBehaviour
                 {
 
 
-                    JSONNode d = data[i];
-                    string name = d["name"];
-                    string link = d["link"];
-                    GameObject temp = Instantiate(cellSample);
-                    temp.transform.SetParent(Container);
-                    temp.transform.localScale = new Vector3(1f, 1f, 1f);
-                    temp.transform.localPosition = new Vector3(0f, 0f, 0f);
-                    temp.GetComponent<WhatsAppCell>().setInit(name, link);
+                    JSONNode group = data[i];
+                    string name = group["name"];
+                    string link = group["link"];
+                    GameObject cell = Instantiate(cellSample);
+                    cell.transform.SetParent(Container);
+                    cell.transform.localScale = new Vector3(1f, 1f, 1f);
+                    cell.transform.localPosition = new Vector3(0f, 0f, 0f);
+                    cell.GetComponent<WhatsAppCell>().setInit(name, link);
                 }
             }
             else
@@ -101,12 +101,12 @@ public class WhatsAppScript : MonoBehaviour
     }
 
     /// <summary>
-    /// e reports whether the request succeeded; the loading indicator is hidden on every path
+    /// success reports whether the request succeeded; the loading indicator is hidden on every path
     /// except an exception thrown before that line.
     /// </summary>
-    void ServerRequestPurchase(bool e, string response)
+    void ServerRequestPurchase(bool success, string response)
     {
-        if (e)
+        if (success)
         {
             try
             {
@@ -123,14 +123,14 @@ public class WhatsAppScript : MonoBehaviour
                         {
                             for (int i = 0; i < data.Count; i++)
                             {
-                                JSONNode d = data[i];
-                                string name = d["name"];
-                                string link = d["link"];
-                                GameObject temp = Instantiate(cellSample);
-                                temp.transform.SetParent(Container);
-                                temp.transform.localScale = new Vector3(1f, 1f, 1f);
-                                temp.transform.localPosition = new Vector3(0f, 0f, 0f);
-                                temp.GetComponent<WhatsAppCell>().setInit(name, link);
+                                JSONNode group = data[i];
+                                string name = group["name"];
+                                string link = group["link"];
+                                GameObject cell = Instantiate(cellSample);
+                                cell.transform.SetParent(Container);
+                                cell.transform.localScale = new Vector3(1f, 1f, 1f);
+                                cell.transform.localPosition = new Vector3(0f, 0f, 0f);
+                                cell.GetComponent<WhatsAppCell>().setInit(name, link);
                             }
                         }
                         else

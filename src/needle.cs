@@ -110,11 +110,11 @@ public class needle : MonoBehaviour {
      }
  
 
-     void SendSpinInfo(string strParam)
+     void SendSpinInfo(string segmentName)
     {
          Dictionary<string,string> pData = new Dictionary<string,string>();
 		  pData.Add("phone",DataManager.Instance.PhoneNumber);
-        pData.Add("spin", strParam);
+        pData.Add("spin", segmentName);
 		pData.Add("TAG", "USER_SPIN_INFO");	
 		JSONObject jdata = new JSONObject(pData);
         APIManager.getInstance.startRequest(jdata, null);
