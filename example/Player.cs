@@ -234,8 +234,8 @@ public class Player
             var f = t.GetComponent<InputField>();
             if (f != null) { yield return f.text; continue; }
             if (t.GetComponentInParent<InputField>() != null) continue;
-            var x = t.GetComponent<Text>();
-            if (x != null) yield return x.text;
+            var label = t.GetComponent<Text>();
+            if (label != null) yield return label.text;
         }
     }
 }

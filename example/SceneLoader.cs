@@ -115,8 +115,8 @@ public static class SceneLoader
                 if (kv[1].StartsWith("[")) kv[1] = Split(kv[1].Substring(1, kv[1].Length - 2))[k];   // one value a copy
                 switch (kv[0])
                 {
-                    case "pos": rt.anchoredPosition = (Vector2)Vec(kv[1]); break;
-                    case "size": rt.sizeDelta = (Vector2)Vec(kv[1]); break;
+                    case "pos": rt.anchoredPosition = Vec(kv[1]); break;
+                    case "size": rt.sizeDelta = Vec(kv[1]); break;
                     case "rot": rt.localRotation = Quaternion.Euler(0, 0, Num(kv[1])); break;
                     case "scale": rt.localScale = Vec(kv[1]); break;
                     default: throw new FormatException(Where(n.Line) + "unknown layout " + l);

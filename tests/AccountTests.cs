@@ -46,7 +46,7 @@ public class AccountTests : GameTest
 
     static void Show(string path, bool on = true) => Find(path).SetActive(on);
 
-    // ---- jobs ----
+    // ---- flows ----
 
     [Fact]
     public void OlderLoginChecksThePhoneAndThePassword()

@@ -12,7 +12,7 @@ public class HomeTests : GameTest
 {
     const string Ravi = "9876543210", Priya = "9123456780", Guest = "0000000000";
 
-    CarromServer.Player P(string phone) => Server.Backend.Players.First(p => p.phone == phone);
+    CarromServer.Player ServerPlayer(string phone) => Server.Backend.Players.First(p => p.phone == phone);
 
     /// <summary>A backend request as another game sends it: the TAG form posted to the server.</summary>
     void Post(params (string k, string v)[] fields)
@@ -42,7 +42,7 @@ public class HomeTests : GameTest
     {
         Open(null, d => d["settings"]["game_constrains"][0]["app_version"] = "1.1");
         LogIn(Ravi, "ravi123");
-        var me = P(Ravi);
+        var me = ServerPlayer(Ravi);
         Until(() => Rows("Canvas/Transactions/Purchase/Content").Length == 1 && Rows("Canvas/Messages/Received/Content").Length == 3 && Text("Canvas/Start/Coins") != "", "the home lists and coins");
         Assert.Equal(me.Coins.ToString(), Text("Canvas/Start/Coins"));
         Assert.Equal(me.bonus.ToString(), Text("Canvas/Start/BonusCoins"));
@@ -57,10 +57,10 @@ public class HomeTests : GameTest
         Until(() => Active("Canvas/Start/AppVersionCheck"), "the new version notice");
 
         // A refer code typed at registration: the home screen's refer check pays both players once.
-        DataManager.Instance.inputedReferCode = P(Priya).myReferCode;
+        DataManager.Instance.inputedReferCode = ServerPlayer(Priya).myReferCode;
         Do("scene StartScene");
         Until(() => Active("Canvas/Start/ReferMessage"), "the refer bonus message");
-        Assert.Equal((20, 10), (me.bonus, P(Priya).bonus));
+        Assert.Equal((20, 10), (me.bonus, ServerPlayer(Priya).bonus));
     }
 
     [Fact]
@@ -138,7 +138,7 @@ public class HomeTests : GameTest
         Do("tap Canvas/Online/Panel/Content/OnlineUserCell(Clone)/Challenge");
         UntilScene("PublicTableBet");
         Assert.True(DataManager.Instance.ChallengMode);
-        Assert.Equal(P(Priya).id.ToString(), DataManager.Instance.requestUserPhone);
+        Assert.Equal(ServerPlayer(Priya).id.ToString(), DataManager.Instance.requestUserPhone);
     }
 
     void Won(string winnerPhone, string winner, string room, DateTime date) =>
@@ -150,7 +150,7 @@ public class HomeTests : GameTest
 
     static string Me() => string.Join(" ", new[] { "No", "Name", "Phone", "Coins" }.Select(t => Text("Canvas/Leaderboard/Me/" + t)));
 
-    static string[] Shown() => new[] { "Daily", "Weekly", "Monthly" }.Where(l => Active("Canvas/Leaderboard/" + l)).ToArray();
+    static string[] ShownLists() => new[] { "Daily", "Weekly", "Monthly" }.Where(l => Active("Canvas/Leaderboard/" + l)).ToArray();
 
     [Fact]
     public void LeaderboardListsTheDaysWeeksAndMonthsWinnersAndThePlayersOwnRow()
@@ -170,10 +170,10 @@ public class HomeTests : GameTest
         Assert.Equal(now.Day > 7 ? new[] { "1 Guest 9000", "2 Priya 90", "3 Ravi 36" } : twoRows, Board("Monthly"));
         Assert.Equal("2 Ravi 9876543210 36", Me());
         Assert.Equal(new[] { "Priya", "Ravi" }, new[] { 0, 1, 2 }.Where(i => Active($"Canvas/Leaderboard/WeeklyTop/Top{i}")).Select(i => Text($"Canvas/Leaderboard/WeeklyTop/Top{i}/Name")));
-        Assert.Equal(new[] { "Daily" }, Shown());
+        Assert.Equal(new[] { "Daily" }, ShownLists());
         Do("tap Canvas/Leaderboard/MonthlyTab");
         Assert.Equal(("20% of Earned Coins", now.Day > 7 ? "3" : "2"), (Text("Canvas/Leaderboard/Prices/First"), Text("Canvas/Leaderboard/Me/No")));
-        Assert.Equal(new[] { "Monthly" }, Shown());
+        Assert.Equal(new[] { "Monthly" }, ShownLists());
 
         // Opened again after a new win, the longer list shows the row the shorter one hid.
         Do("tap Canvas/Leaderboard/Close");
@@ -209,7 +209,7 @@ public class HomeTests : GameTest
     {
         Open();
         LogIn(Ravi, "ravi123");
-        var me = P(Ravi);
+        var me = ServerPlayer(Ravi);
         int coins = me.Coins;
         Until(() => Active("Canvas/Start/SpinAni"), "the spin invitation");
         Do("tap Canvas/Start/SpinButton");
@@ -237,10 +237,10 @@ public class HomeTests : GameTest
         Open();
         LogIn(Ravi, "ravi123");
         Do("tap Canvas/Start/ReferBtn");
-        Assert.Equal(P(Ravi).myReferCode, Text("Canvas/Refer/Code"));
+        Assert.Equal(ServerPlayer(Ravi).myReferCode, Text("Canvas/Refer/Code"));
         var shown = Do("tap Canvas/Refer/Panel/Refer", "wait 0.1");
         Assert.Contains("putExtra(\"EXTRA_TEXT\", \"Hi", shown);
-        Assert.Contains("Your referral code is  " + P(Ravi).myReferCode + "\")", shown);
+        Assert.Contains("Your referral code is  " + ServerPlayer(Ravi).myReferCode + "\")", shown);
         Assert.Contains("currentActivity.startActivity(<android.content.Intent.createChooser>)", shown);
     }
 
@@ -250,7 +250,7 @@ public class HomeTests : GameTest
         Open();
         LogInNew(Ravi, "ravi123");
         var shown = Do("tap Canvas/Lobi/Refer", "wait 0.1");
-        Assert.Contains("Download Now: https://example.com/carrom.apk. Use Refer Code:- '" + P(Ravi).myReferCode + "'.\")", shown);
+        Assert.Contains("Download Now: https://example.com/carrom.apk. Use Refer Code:- '" + ServerPlayer(Ravi).myReferCode + "'.\")", shown);
         Assert.Contains("startActivity(", shown);
     }
 

@@ -19,7 +19,7 @@ public class MatchTests : GameTest
 
     static string At(Vector2 screen) => screen.x.ToString(CultureInfo.InvariantCulture) + " " + screen.y.ToString(CultureInfo.InvariantCulture);
 
-    CarromServer.Player P(string phone) => Server.Backend.Players.First(p => p.phone == phone);
+    CarromServer.Player ServerPlayer(string phone) => Server.Backend.Players.First(p => p.phone == phone);
 
     /// <summary>A shot: the pointer pulled from the striker by (dx, dy) screen pixels, then let go.</summary>
     string Shoot(string striker, float dx, float dy)
@@ -140,7 +140,7 @@ public class MatchTests : GameTest
         LogIn(Ravi, "ravi123");
         Do("wait 1");
         var two = SecondLoggedIn(Priya, "priya123");
-        var coins = (ravi: P(Ravi).Coins, priya: P(Priya).Coins);
+        var coins = (ravi: ServerPlayer(Ravi).Coins, priya: ServerPlayer(Priya).Coins);
         // The Friends button of the newer home screen asks for a friend's table; its bet screen is not in src/.
         Do("scene LobiScene", "tap Canvas/Lobi/Friends", "scene LobbyScene", "tap Canvas/Price/Room1", "tap Canvas/Price/Play");
         Live(() => PhotonNetwork.CurrentRoom != null, "the friend's room");
@@ -155,7 +155,7 @@ public class MatchTests : GameTest
         Live(() => PhotonNetwork.PlayerList.Length == 2, "the friend in the room", two);
         Live(() => Scene == "MultiplayerGameScene" && two.Output.Contains("[scene] MultiplayerGameScene"), "both at the board", two);
         Assert.Equal(code, Text("Canvas/RoomID"));
-        Live(() => (P(Ravi).Coins, P(Priya).Coins) == (coins.ravi - 20, coins.priya - 20), "both paying the 2nd table's fee", two);   // the table came with the code
+        Live(() => (ServerPlayer(Ravi).Coins, ServerPlayer(Priya).Coins) == (coins.ravi - 20, coins.priya - 20), "both paying the 2nd table's fee", two);   // the table came with the code
     }
 
     [Fact]
@@ -163,14 +163,14 @@ public class MatchTests : GameTest
     {
         Open(null, data => { data["players"][0]["deposit"] = 0; data["players"][0]["winnings"] = 0; });
         LogIn(Ravi, "ravi123");
-        int lost = P(Ravi).lose;
+        int lost = ServerPlayer(Ravi).lose;
         var dm = DataManager.Instance;
         (dm.GameOver, dm.oppWin, dm.OpponentName) = (true, true, "Priya");   // as the lost match left them
         Do("scene LobbyScene");
         Assert.Equal(("Ravi", "Priya"), (Text("Canvas/Lobby/Avatar1/name"), Text("Canvas/Lobby/Avatar2/name")));
         Assert.True(Active("Canvas/Lobby/Avatar2/coin_2/GameOverAni"), "the stake goes to the opponent");
         Until(() => Active("Canvas/Lobby/Winner2"), "the result");
-        Until(() => P(Ravi).lose == lost + 1, "the loss counted");
+        Until(() => ServerPlayer(Ravi).lose == lost + 1, "the loss counted");
         Do("tap Canvas/Lobby/Rematch");
         Until(() => Active("Canvas/Lobby/NotEnough"), "the rematch refused");
         Assert.False(Active("Canvas/Lobby/MyChat"));
@@ -186,7 +186,7 @@ public class MatchTests : GameTest
         LogIn(Ravi, "ravi123");
         Do("wait 1");
         var two = SecondLoggedIn(Priya, "priya123");
-        var (winnings, wins, losses) = (P(Ravi).winnings, P(Ravi).win, P(Priya).lose);
+        var (winnings, wins, losses) = (ServerPlayer(Ravi).winnings, ServerPlayer(Ravi).win, ServerPlayer(Priya).lose);
 
         Do("scene LobbyScene", "tap Canvas/Price/Room0", "tap Canvas/Price/Play");
         Live(() => PhotonNetwork.CurrentRoom != null, "the room made");
@@ -233,13 +233,13 @@ public class MatchTests : GameTest
         GameManager.Instance.OnEvent(new ExitGames.Client.Photon.EventData { Code = 26 });   // she leaves the game he has won
         Assert.Equal("YOU WIN!", Text("Canvas/WinnerScreen/GameWinScreen/WinnerText"));
         Sees(two, "OPPONENT WINS!");
-        Live(() => P(Ravi).winnings == winnings + 9, "the win paid", two);
+        Live(() => ServerPlayer(Ravi).winnings == winnings + 9, "the win paid", two);
 
         // Back in the lobby: each sees the result; both ask for a rematch and are at the board again.
         Live(() => Scene == "LobbyScene" && Active("Canvas/Lobby/Winner1"), "the result", two);
         Sees(two, "Your opponent wins.");
-        Live(() => (P(Ravi).win, P(Priya).lose) == (wins + 1, losses + 1), "the result counted", two);
-        Assert.Equal(winnings + 9, P(Ravi).winnings);   // paid once
+        Live(() => (ServerPlayer(Ravi).win, ServerPlayer(Priya).lose) == (wins + 1, losses + 1), "the result counted", two);
+        Assert.Equal(winnings + 9, ServerPlayer(Ravi).winnings);   // paid once
         Do("tap Canvas/Lobby/Rematch");
         Live(() => Active("Canvas/Lobby/MyChat"), "the rematch asked", two);
         Sees(two, "[popup] I want to play again !");   // her lobby shows his wish

@@ -382,7 +382,7 @@ namespace Photon.Pun
                 case Vector2 v: return Tag("Vector2", Pair(v));
                 case bool[] a: return Tag("bool[]", Many(a, x => JSONNode.NewBool(x)));
                 case int[] a: return Tag("int[]", Many(a, x => JSONNode.NewNumber(x)));
-                case string[] a: return Tag("string[]", Many(a, x => (JSONNode)x));
+                case string[] a: return Tag("string[]", Many(a, x => x));
                 case Vector2[] a: return Tag("Vector2[]", Many(a, Pair));
                 case object[] a: return Tag("object[]", Many(a, Encode));
                 default: throw new ArgumentException("Photon: cannot serialize " + o.GetType());

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 5: the player loop driven by the host: objects, messages, frames, scenes).
+// Stand-in for the Unity engine (the player loop driven by the host: objects, messages, frames, scenes).
 using System;
 using System.Collections;
 using System.Collections.Generic;

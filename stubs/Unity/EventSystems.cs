@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 9: UnityEngine.EventSystems and UnityEngine.Events).
+// Stand-in for the Unity engine (UnityEngine.EventSystems and UnityEngine.Events).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,14 +54,14 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { currentInputModule = eventSystem; }
-        internal EventSystem currentInputModule;
+        public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
+        internal EventSystem eventSystem;
         public bool used { get; private set; }
         public void Use() => used = true;
         public GameObject selectedObject
         {
-            get => currentInputModule?.currentSelectedGameObject;
-            set => currentInputModule?.SetSelectedGameObject(value, this);
+            get => eventSystem?.currentSelectedGameObject;
+            set => eventSystem?.SetSelectedGameObject(value, this);
         }
     }
 
@@ -103,14 +103,14 @@ namespace UnityEngine.EventSystems
     public static class ExecuteEvents
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
-        static T P<T>(BaseEventData d) where T : BaseEventData => d as T;
+        static T As<T>(BaseEventData d) where T : BaseEventData => d as T;
 
-        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(P<PointerEventData>(d));
-        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(P<PointerEventData>(d));
-        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(P<PointerEventData>(d));
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(P<PointerEventData>(d));
-        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(P<PointerEventData>(d));
-        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(P<PointerEventData>(d));
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(As<PointerEventData>(d));
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(As<PointerEventData>(d));
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(As<PointerEventData>(d));
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(As<PointerEventData>(d));
+        public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(As<PointerEventData>(d));
+        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(As<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
 

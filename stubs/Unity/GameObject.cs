@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 2: GameObject).
+// Stand-in for the Unity engine (GameObject).
 using System;
 using System.Collections.Generic;
 using System.Linq;

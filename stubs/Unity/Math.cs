@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 6: Vector2, Vector3, Quaternion, Color, Color32, Mathf, Rect, Random).
+// Stand-in for the Unity engine (Vector2, Vector3, Quaternion, Color, Color32, Mathf, Rect, Random).
 using System;
 
 namespace UnityEngine

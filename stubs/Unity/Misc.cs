@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 8: PlayerPrefs, Time, Screen, Application, Input, Debug, Resources, assets, audio/animation state, the Android bridge).
+// Stand-in for the Unity engine (PlayerPrefs, Time, Screen, Application, Input, Debug, Resources, assets, audio/animation state, the Android bridge).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 4: MonoBehaviour, Invoke, coroutines and yield instructions).
+// Stand-in for the Unity engine (MonoBehaviour, Invoke, coroutines and yield instructions).
 using System;
 using System.Collections;
 using System.Collections.Generic;

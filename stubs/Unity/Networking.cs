@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 11: WWW, WWWForm, UnityEngine.Networking; real HTTP with HttpClient, finished on the main thread at the start of a frame).
+// Stand-in for the Unity engine (WWW, WWWForm, UnityEngine.Networking; real HTTP with HttpClient, finished on the main thread at the start of a frame).
 using System;
 using System.Collections.Generic;
 using System.Linq;

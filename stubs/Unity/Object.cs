@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 1: Object, Component, Behaviour, attributes).
+// Stand-in for the Unity engine (Object, Component, Behaviour, attributes).
 using System;
 using System.Collections;
 using System.Collections.Generic;

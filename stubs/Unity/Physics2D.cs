@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 12: 2D physics state; the simulation, casts and collision messages are in Physics2DSimulation.cs).
+// Stand-in for the Unity engine (2D physics state; the simulation, casts and collision messages are in Physics2DSimulation.cs).
 using System.Collections.Generic;
 using System.Linq;
 

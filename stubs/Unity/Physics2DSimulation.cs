@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 13: its 2D physics: the fixed-step simulation, casts and collision messages).
+// Stand-in for the Unity engine (its 2D physics: the fixed-step simulation, casts and collision messages).
 // Plain: bodies are circles and boxes at their transforms' world positions (boxes stay axis-aligned), moved in
 // sub-steps with gravity and linear drag, pushed apart and bounced by their masses; no friction or spin.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 7: UnityEngine.SceneManagement; scenes are the builders the host registers with Engine.RegisterScene).
+// Stand-in for the Unity engine (UnityEngine.SceneManagement; scenes are the builders the host registers with Engine.RegisterScene).
 namespace UnityEngine.SceneManagement
 {
     public struct Scene

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 3: Transform and RectTransform; world = parent's position + rotation about the parent * scaled local).
+// Stand-in for the Unity engine (Transform and RectTransform; world = parent's position + rotation about the parent * scaled local).
 using System.Collections;
 using System.Collections.Generic;
 

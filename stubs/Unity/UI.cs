@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (part 10: UnityEngine.UI, held as state; no drawing).
+// Stand-in for the Unity engine (UnityEngine.UI, held as state; no drawing).
 using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

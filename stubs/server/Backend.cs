@@ -1,7 +1,7 @@
 // Stands in for the game's HTTP backend: the state it keeps (players, friend rooms, messages, admin
-// messages, transactions, game records, one-time codes, reports) and one handler per TAG (see
-// /work/shared/tags.md). Answers are {"status","message","data"}; values inside data are strings,
-// since the game reads them with (string)node[..] and int.Parse.
+// messages, transactions, game records, one-time codes, reports) and one handler per TAG. Answers
+// are {"status","message","data"}; values inside data are strings, since the game reads them with
+// (string)node[..] and int.Parse.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

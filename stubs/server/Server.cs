@@ -1,6 +1,6 @@
 // The server stand-in's HTTP side: routes requests to the game's backend (Backend.cs), the SMS
-// gateway, the socket.io events (long polling) and Photon Cloud's relay, per the wire protocol in
-// the team contracts. Startable in-process: new Server().Start(port, dataFile) -> base URL; Stop().
+// gateway, the socket.io events (long polling) and Photon Cloud's relay. Startable in-process:
+// new Server().Start(port, dataFile) -> base URL; Stop().
 using System;
 using System.Collections.Generic;
 using System.IO;
