@@ -24,6 +24,9 @@ public abstract class GameTest : IDisposable
     protected readonly string Dir = Directory.CreateTempSubdirectory("carrom").FullName;
     Peer peer;
 
+    /// <summary>A player's record on the server, by phone.</summary>
+    protected CarromServer.Player ServerPlayer(string phone) => Server.Backend.Players.First(p => p.phone == phone);
+
     /// <summary>Starts the server (its data file changed by <paramref name="edit"/>) and the game at a scene.</summary>
     protected Player Open(string scene = null, Action<JsonObject> edit = null)
     {

@@ -12,8 +12,6 @@ public class HomeTests : GameTest
 {
     const string Ravi = "9876543210", Priya = "9123456780", Guest = "0000000000";
 
-    CarromServer.Player ServerPlayer(string phone) => Server.Backend.Players.First(p => p.phone == phone);
-
     /// <summary>A backend request as another game sends it: the TAG form posted to the server.</summary>
     void Post(params (string k, string v)[] fields)
     {

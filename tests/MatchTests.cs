@@ -19,8 +19,6 @@ public class MatchTests : GameTest
 
     static string At(Vector2 screen) => screen.x.ToString(CultureInfo.InvariantCulture) + " " + screen.y.ToString(CultureInfo.InvariantCulture);
 
-    CarromServer.Player ServerPlayer(string phone) => Server.Backend.Players.First(p => p.phone == phone);
-
     /// <summary>A shot: the pointer pulled from the striker by (dx, dy) screen pixels, then let go.</summary>
     string Shoot(string striker, float dx, float dy)
     {
